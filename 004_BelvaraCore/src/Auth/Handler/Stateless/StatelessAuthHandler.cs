@@ -1,0 +1,26 @@
+using System;
+using System.Threading.Tasks;
+using Belvara.Core.Api.Auth;
+
+namespace Belvara.Core.Auth.Handler.Stateless
+{
+    /// <summary>
+    /// Options must be equatable so that changed options can be detected.
+    /// </summary>
+    public abstract class StatelessAuthHandler<TOptions>
+        where TOptions : IEquatable<TOptions>
+    {
+        /// <summary>
+        /// The default transport is a header; derived handlers may override it.
+        /// </summary>
+        public virtual AuthType AuthType => AuthType.Header;
+
+        /// <summary>
+        /// The default does nothing, because there is no state to prepare.
+        /// </summary>
+        public virtual Task HandleAuth(Guid id, TOptions options, StatelessAuthState state)
+        {
+            return Task.CompletedTask;
+        }
+    }
+}

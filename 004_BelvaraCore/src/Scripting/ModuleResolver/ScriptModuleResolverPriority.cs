@@ -1,0 +1,12 @@
+namespace Belvara.Core.Scripting.ModuleResolver
+{
+    public enum ScriptModuleResolverPriority
+    {
+        /// <summary>
+        /// The declared order sets the resolver precedence.
+        /// </summary>
+        Local,
+        Web,
+        Bundled,
+    }
+}

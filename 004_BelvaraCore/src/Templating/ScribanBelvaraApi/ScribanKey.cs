@@ -1,0 +1,14 @@
+namespace Belvara.Core.Templating.ScribanBelvaraApi
+{
+    public enum ScribanKey
+    {
+        /// <summary>
+        /// Names the sections of the templating API.
+        /// </summary>
+        EnvironmentDeprecatedDirectAccess,
+        Faker,
+        Environment,
+        AuthConfig,
+        UserVariables,
+    }
+}
