@@ -32,7 +32,7 @@ public class CurlCliOptions
     public string? Data { get; private set; }
 
     [Option('G', "get")]
-    public bool? Get { get; set; }
+    public bool Get { get; set; }
 
     [Option('H', "header")]
     public IEnumerable<string> RawHeaders { get; set; } = [];

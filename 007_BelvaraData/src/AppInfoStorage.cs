@@ -64,7 +64,7 @@ public class AppInfoStorage
             _dbContext.AppInfos.Update(appInfo);
             _dbContext.SaveChanges();
 
-            var info = isInitialLaunch ? AppLaunchInfo.Initial : AppLaunchInfo.Updated;
+            var info = isInitialLaunch ? AppLaunchInfo.FirstLaunchAfterInstallation : AppLaunchInfo.FirstLaunchAfterUpdate;
             return (appInfo, info);
         });
     }
@@ -75,7 +75,7 @@ public class AppInfoStorage
     /// </summary>
     public Task<AppInfo> Update(Action<AppInfo> updater)
     {
-        return _dbContext.RunInRetryTransaction(async () =>
+        return _dbContext.RunInRetryTransactionAsync(async () =>
         {
             var appInfo = await _dbContext.AppInfos.SingleOrDefaultAsync() ?? new AppInfo();
 

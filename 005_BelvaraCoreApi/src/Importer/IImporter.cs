@@ -46,9 +46,9 @@ public interface IImporter<TOptions, TOperationDetails, TRequest> : IImporter
     Task<bool> IsCacheUpToDate(IImportStream<TOptions> importStream);
 
     /// <summary>
-    /// Yields the id and path of each operation the source has but the existing set lacks.
+    /// Yields the path and id of each operation the source has but the existing set lacks.
     /// </summary>
-    IEnumerable<(string id, string missingPath)> BuildMissingOperations(
+    IEnumerable<(string OperationPath, string ImportId)> BuildMissingOperations(
         IImportStream<TOptions> importStream,
         IEnumerable<IOperationWithDetail<TOperationDetails, TRequest>> existingOperations);
     

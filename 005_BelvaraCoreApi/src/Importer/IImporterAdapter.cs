@@ -22,9 +22,9 @@ public interface IImporterAdapter : IAdapter<string>
     Task<bool> IsCacheUpToDate(IImportStream importStream);
 
     /// <summary>
-    /// Pairs of id and path for operations that should be created.
+    /// Pairs of path and id for operations that should be created.
     /// </summary>
-    IEnumerable<(string id, string missingPath)> BuildMissingOperations(IImportStream importStream,
+    IEnumerable<(string OperationPath, string ImportId)> BuildMissingOperations(IImportStream importStream,
         IEnumerable<IOperationWithDetail> existingOperations);
     
     IEnumerable<IOperation> GetUnimportedOperations(IImportStream importStream,

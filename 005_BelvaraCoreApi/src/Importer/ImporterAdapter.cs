@@ -35,7 +35,7 @@ public class ImporterAdapter<TOptions, TOperationDetails, TRequest>(IImporter<TO
         return importer.IsCacheUpToDate((IImportStream<TOptions>)importStream);
     }
 
-    public IEnumerable<(string id, string missingPath)> BuildMissingOperations(IImportStream importStream,
+    public IEnumerable<(string OperationPath, string ImportId)> BuildMissingOperations(IImportStream importStream,
         IEnumerable<IOperationWithDetail> existingOperations)
     {
         // Cast is lazy, so a mismatched operation throws only while the result is enumerated, not

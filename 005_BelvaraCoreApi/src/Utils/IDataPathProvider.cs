@@ -14,8 +14,8 @@ public interface IDataPathProvider
     /// This is done to circumvent path too long errors on Windows and should reduce the likelihood of Belvara folders interfering with build functionality on downstream git projects.
     /// </remarks>
     /// <param name="subDirectory">A subdirectory that is used for things like secret management, request caching and history. With the increment to 1.3.0, this is a subdirectory under Belvara/Data.</param>
-    /// <returns>A file path and the directory path without file name and without hash.</returns>
-    public (string FilePath, string DirectoryPathWithoutFilenameAndWithoutHash) GetDataFilePath(string subDirectory);
+    /// <returns>The absolute file path and the same path relative to the data directory.</returns>
+    public (string Absolute, string Relative) GetDataFilePath(string subDirectory);
 
     /// <summary>
     /// Returns the absolute path to a relative data path.

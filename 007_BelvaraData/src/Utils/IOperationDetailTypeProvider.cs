@@ -9,5 +9,5 @@ public interface IOperationDetailTypeProvider
 {
     Type GetOperationWithDetailsType(string invokerName);
 
-    (Type OperationType, Type CollectionType) GetOperationTypes(string invokerName);
+    (Type DetailType, Type RequestType) GetOperationTypes(string invokerName);
 }

@@ -101,6 +101,12 @@ public class GrpcOperationStorageHook : IOperationStorageHook<GrpcOperationDetai
         return Task.CompletedTask;
     }
 
+    public Task<bool> OperationMoved(IOperationWithDetail<GrpcOperationDetail, GrpcRequest> oldOperation, IOperationWithDetail<GrpcOperationDetail, GrpcRequest> newOperation)
+        => OperationDuplicatedOrMoved(oldOperation, newOperation, _files.Move);
+
+    public Task<bool> OperationDuplicated(IOperationWithDetail<GrpcOperationDetail, GrpcRequest> sourceOperation, IOperationWithDetail<GrpcOperationDetail, GrpcRequest> targetOperation)
+        => OperationDuplicatedOrMoved(sourceOperation, targetOperation, _files.Copy);
+
     /// <summary>
     /// Files move from the source operation's location to names built for the target. The index
     /// counts only requests that have a Location, so the new names have no gaps.

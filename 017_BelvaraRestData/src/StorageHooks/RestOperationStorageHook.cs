@@ -1,4 +1,5 @@
 using Belvara.Common.Extensions;
+using Belvara.Data.Api.Extensions;
 using Belvara.Data.Api.FileSystem;
 using Belvara.Data.Api.Models;
 using Belvara.Data.Api.StorageHooks;
@@ -108,6 +109,12 @@ public class RestOperationStorageHook : IOperationStorageHook<RestOperationDetai
 
         return Task.CompletedTask;
     }
+
+    public Task<bool> OperationMoved(IOperationWithDetail<RestOperationDetail, RestRequest> oldOperation, IOperationWithDetail<RestOperationDetail, RestRequest> newOperation)
+        => Task.FromResult(OperationDuplicatedOrMoved(oldOperation, newOperation, _fileService.Move));
+
+    public Task<bool> OperationDuplicated(IOperationWithDetail<RestOperationDetail, RestRequest> sourceOperation, IOperationWithDetail<RestOperationDetail, RestRequest> targetOperation)
+        => Task.FromResult(OperationDuplicatedOrMoved(sourceOperation, targetOperation, _fileService.Copy));
 
     /// <summary>
     /// After a move or duplication, rewrites paths inside the content and moves or copies the

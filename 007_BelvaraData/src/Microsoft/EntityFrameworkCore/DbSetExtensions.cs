@@ -44,7 +44,7 @@ public static class DbSetExtensions
         return helper.DelimitIdentifier(schemaAndTableName, schema: set.EntityType.GetSchema());
     }
 
-    internal static async Task ExecuteSingleUpdateAsync<T>(this IQueryable<T> q, Expression<Func<SetPropertyCalls<T>, SetPropertyCalls<T>>> setPropertyCalls, CancellationToken cancellationToken = default)
+    internal static async Task ExecuteSingleUpdateAsync<T>(this IQueryable<T> q, Action<UpdateSettersBuilder<T>> setPropertyCalls, CancellationToken cancellationToken = default)
     {
         await q.ExecuteUpdatesAsync(1, setPropertyCalls, cancellationToken);
     }
@@ -54,7 +54,7 @@ public static class DbSetExtensions
     /// were changed, so a filter that matches nothing or too much surfaces as an exception rather
     /// than passing silently.
     /// </summary>
-    internal static async Task ExecuteUpdatesAsync<T>(this IQueryable<T> q, int expectedCount, Expression<Func<SetPropertyCalls<T>, SetPropertyCalls<T>>> setPropertyCalls, CancellationToken cancellationToken = default)
+    internal static async Task ExecuteUpdatesAsync<T>(this IQueryable<T> q, int expectedCount, Action<UpdateSettersBuilder<T>> setPropertyCalls, CancellationToken cancellationToken = default)
     {
         var count = await q.ExecuteUpdateAsync(setPropertyCalls, cancellationToken);
         if (count != expectedCount)

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace Microsoft.EntityFrameworkCore;
@@ -10,5 +11,15 @@ public static class EntityConfigurationExtensions
     public static PropertyBuilder<string> HasBlobColumnType(this PropertyBuilder<string> propertyBuilder)
     {
         return propertyBuilder.HasColumnType("BLOB");
+    }
+
+    /// <summary>
+    /// Stores the JSON element as its raw JSON text.
+    /// </summary>
+    public static PropertyBuilder<JsonElement> HasJsonConversion(this PropertyBuilder<JsonElement> propertyBuilder)
+    {
+        return propertyBuilder.HasConversion(
+            v => JsonSerializer.Serialize(v, (JsonSerializerOptions?)null),
+            v => JsonSerializer.Deserialize<JsonElement>(v, (JsonSerializerOptions?)null));
     }
 }

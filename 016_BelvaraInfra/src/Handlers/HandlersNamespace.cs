@@ -1,0 +1,3 @@
+namespace Belvara.Infra.Handlers;
+
+internal static class HandlersNamespace;

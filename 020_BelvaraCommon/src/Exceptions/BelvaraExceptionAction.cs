@@ -1,0 +1,7 @@
+namespace Belvara.Common.Exceptions;
+
+public enum BelvaraExceptionAction
+{
+    RetryCommand,
+    OpenPricing,
+}

@@ -1,0 +1,4 @@
+namespace Belvara.Common.XmlDocs;
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class BuildXmlDocsAttribute : Attribute;
