@@ -11,6 +11,7 @@ using Belvara.Cli.Commands.Projects;
 using Belvara.Cli.Extensions;
 using Belvara.CliGenerator.Abstractions;
 using Belvara.Data.Models;
+using ArgumentArity = System.CommandLine.ArgumentArity;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 

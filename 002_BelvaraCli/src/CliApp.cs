@@ -117,7 +117,7 @@ public class CliApp
         // Commands are registered again here, on the service collection, separately from the
         // RootCommand tree built in BuildRootCommand.
         BelvaraCommands.AddBelvaraCommands(services
-            .AddBelvaraCore(args, isCliApp: true)
+            .AddBelvaraCore(args)
             .AddBelvaraGrpcCli()
             .AddBelvaraRestCli()
             .AddSingleton<IdentityModel.OidcClient.Browser.IBrowser, CliBrowser>()

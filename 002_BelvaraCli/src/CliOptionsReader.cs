@@ -15,22 +15,22 @@ public static class CliOptionsReader
     /// </summary>
     public static Option ToOption(this IBelvaraConfigOption config, IConsole console)
     {
-        return config as IBelvaraConfigOption<string> switch
+        return (config as IBelvaraConfigOption<string>) switch
         {
             not null and var x => x.ToOption(console),
-            _ => config as IBelvaraConfigOption<object> switch
+            _ => (config as IBelvaraConfigOption<object>) switch
             {
                 not null and var x => x.ToOption(console),
-                _ => config as IBelvaraConfigOption<int> switch
+                _ => (config as IBelvaraConfigOption<int>) switch
                 {
                     not null and var x => x.ToOption(console),
-                    _ => config as IBelvaraConfigOption<long> switch
+                    _ => (config as IBelvaraConfigOption<long>) switch
                     {
                         not null and var x => x.ToOption(console),
-                        _ => config as IBelvaraConfigOption<bool> switch
+                        _ => (config as IBelvaraConfigOption<bool>) switch
                         {
                             not null and var x => x.ToOption(console),
-                            _ => config as IBelvaraConfigOption<TimeSpan> switch
+                            _ => (config as IBelvaraConfigOption<TimeSpan>) switch
                             {
                                 not null and var x => x.ToOption(console),
                                 _ => throw new InvalidOperationException(
@@ -62,7 +62,7 @@ public static class CliOptionsReader
     /// </summary>
     private static T GetDefaultValue<T>(IBelvaraConfigOption<T> option, IConsole console)
     {
-        string? val = Environment.GetEnvironmentVariable(option.EnvironmentOptionName);
+        string? val = System.Environment.GetEnvironmentVariable(option.EnvironmentOptionName);
         if (val is null)
         {
             return option.CliDefaultValue;

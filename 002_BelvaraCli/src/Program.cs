@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Text;
 using Belvara.Cli.Resources;
+using Belvara.Common;
 
 namespace Belvara.Cli;
 

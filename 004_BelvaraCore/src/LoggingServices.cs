@@ -23,6 +23,16 @@ internal static class LoggingServices
         {
             // Log to console
             builder.AddConfiguration(loggingOptions);
+            builder.SetMinimumLevel(belvaraLoggingOptions.Level);
+            if (belvaraLoggingOptions.EnableConsole)
+            {
+                builder.AddConsole();
+            }
+
+            if (!belvaraLoggingOptions.EnableFiles)
+            {
+                return;
+            }
 
             // Log to Serilog
             builder.Services.AddSingleton<ILoggerProvider>(sp =>

@@ -193,8 +193,8 @@ class AuthConfigResolver : IDisposable
             ResourceOwnerPassword = authentication.Password,
             ResourceOwnerUserName = authentication.Username,
             ClientAuthMethod = authentication.CredentialsInBody
-                ? OpenIdConnectClientAuthMethod.PostBody
-                : OpenIdConnectClientAuthMethod.BasicHeader,
+                ? OpenIdConnectClientAuthMethod.FormPostBody
+                : OpenIdConnectClientAuthMethod.Basic,
         };
         return this.CreateAuthConfig(hash, "oidc", options);
     }

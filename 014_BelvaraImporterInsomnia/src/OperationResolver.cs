@@ -227,12 +227,12 @@ internal class OperationResolver(AuthConfigResolver authConfigResolver, IPathPro
     {
       "application/json" =>
         new RestRequest { ContentType = RestRequestContentType.Json, Content = body.Text ?? string.Empty },
-      "text/plain" or "" => new RestRequest { ContentType = RestRequestContentType.PlainText, Content = body.Text ?? string.Empty },
+      "text/plain" or "" => new RestRequest { ContentType = RestRequestContentType.Raw, Content = body.Text ?? string.Empty },
       "application/xml" => new RestRequest { ContentType = RestRequestContentType.Xml, Content = body.Text ?? string.Empty },
       "text/yaml" => new RestRequest { ContentType = RestRequestContentType.Yaml, Content = body.Text ?? string.Empty },
       "application/octet-stream" => new RestRequest
       {
-        ContentType = RestRequestContentType.FileContent,
+        ContentType = RestRequestContentType.File,
         Content = new FileRequestContent { Path = body.FileName ?? string.Empty }
       },
       "multipart/form-data" => new RestRequest
@@ -284,7 +284,7 @@ internal class OperationResolver(AuthConfigResolver authConfigResolver, IPathPro
       }
       else
       {
-        entry.Type = MultipartRequestContentType.Text;
+        entry.Type = MultipartRequestContentType.Raw;
         entry.TextContent = new MultipartTextContent { Content = param.Value ?? string.Empty };
       }
 

@@ -202,7 +202,7 @@ internal class AuthConfigResolver : IDisposable
             RedirectUri = Uri.TryCreate(redirectUri, UriKind.RelativeOrAbsolute, out var url) ? url : null,
             ClientId = clientId ?? string.Empty,
             ClientSecret = clientSecret,
-            GrantType = grantType?.StartsWith("authorization_code", StringComparison.Ordinal) == true ? OpenIdConnectGrantType.AuthorizationCode : OpenIdConnectGrantType.Implicit
+            GrantType = grantType == "client_credentials" ? OpenIdConnectGrantType.ClientCredentials : OpenIdConnectGrantType.AuthorizationCode
         };
 
         return CreateAuthConfig(hash, "oidc", options);

@@ -120,7 +120,7 @@ internal class OperationResolver
                     operation.Options?.StrictSsl is false ? true : null,
             },
             InvokerName = "rest",
-            OperationType = OperationType.OneToOne,
+            OperationType = OperationType.Unary,
             TypeHint = requestClass.Method,
         };
     }
@@ -210,7 +210,7 @@ internal class OperationResolver
         {
             Mode.File => new RestRequest
             {
-                ContentType = RestRequestContentType.Stream,
+                ContentType = RestRequestContentType.File,
                 Content = new FileRequestContent { Path = body.File?.Src ?? string.Empty },
             },
             Mode.Raw => new RestRequest
@@ -268,7 +268,7 @@ internal class OperationResolver
             }
             else
             {
-                entry.Type = MultipartRequestContentType.Text;
+                entry.Type = MultipartRequestContentType.Raw;
                 entry.TextContent = new MultipartTextContent { Content = parameter.Value ?? string.Empty };
             }
 
@@ -321,7 +321,7 @@ internal class OperationResolver
             "yml" => RestRequestContentType.Yaml,
             "yaml" => RestRequestContentType.Yaml,
             "xml" => RestRequestContentType.Xml,
-            _ => RestRequestContentType.Text,
+            _ => RestRequestContentType.Raw,
         };
     }
 }

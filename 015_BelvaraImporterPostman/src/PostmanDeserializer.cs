@@ -3,6 +3,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using Belvara.Importer.Postman.Converters;
 using Belvara.Importer.Postman.Models;
+using Environment = Belvara.Importer.Postman.Models.Environment;
 
 namespace Belvara.Importer.Postman;
 

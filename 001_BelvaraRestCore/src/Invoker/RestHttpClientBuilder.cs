@@ -1,6 +1,6 @@
 using Belvara.Core.Api.Auth;
 using Belvara.Core.Api.Certificates;
-using Belvara.Rest.Core.HttpMessageHandlers;
+using Belvara.Common.Http;
 using Belvara.Rest.Data.Models;
 using System.Net;
 using System.Net.Http;
@@ -58,7 +58,7 @@ public class RestHttpClientBuilder
     {
         // Only Kerberos operations get the extra wrappers; every other auth type, or no auth
         // state, returns the chain unchanged.
-        if (authState == null || authState.AuthType != AuthType.Kerberos)
+        if (authState == null || authState.AuthType != AuthType.SystemCredentials)
         {
             return handler;
         }
@@ -73,7 +73,7 @@ public class RestHttpClientBuilder
     {
         // Default credentials are turned on only for Kerberos and explicitly switched off
         // otherwise, so a reused handler cannot keep them.
-        handler.UseDefaultCredentials = authState is { AuthType: AuthType.Kerberos, };
+        handler.UseDefaultCredentials = authState is { AuthType: AuthType.SystemCredentials, };
         return handler;
     }
 

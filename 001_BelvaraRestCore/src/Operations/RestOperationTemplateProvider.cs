@@ -62,7 +62,7 @@ public class RestOperationTemplateProvider : IOperationTemplateProvider<RestOper
             return;
         }
 
-        operation.OperationType = OperationType.Rest;
+        operation.OperationType = Belvara.Data.Api.Models.OperationType.Unary;
         operation.TypeHint = templateOperation.HttpMethod;
         operation.Details.Method = templateOperation.HttpMethod;
         operation.Details.Path = templateOperation.HttpPath;
@@ -75,7 +75,7 @@ public class RestOperationTemplateProvider : IOperationTemplateProvider<RestOper
 
     public void ApplyDefaultTemplate(IOperationWithDetail<RestOperationDetail, RestRequest> operation)
     {
-        operation.OperationType = OperationType.Rest;
+        operation.OperationType = Belvara.Data.Api.Models.OperationType.Unary;
         operation.TypeHint = DefaultHttpMethod;
         operation.Details.Method = DefaultHttpMethod;
         operation.Details.Path = DefaultHttpPath;
@@ -148,10 +148,10 @@ public class RestOperationTemplateProvider : IOperationTemplateProvider<RestOper
             RestRequestContentType.None => null,
             RestRequestContentType.Json => TryGetJsonExampleContent(templateOperation, out var jsonContent) ? jsonContent : EmptyJsonContent,
             RestRequestContentType.Yaml => TryGetYamlExampleContent(templateOperation, out var yamlContent) ? yamlContent : string.Empty,
-            RestRequestContentType.BinaryFile => new FileRequestContent(),
-            RestRequestContentType.MultipartFormData => NewMultipartRequestContent(),
-            RestRequestContentType.XmlText => string.Empty,
-            RestRequestContentType.PlainText => string.Empty,
+            RestRequestContentType.File => new FileRequestContent(),
+            RestRequestContentType.Multipart => NewMultipartRequestContent(),
+            RestRequestContentType.Xml => string.Empty,
+            RestRequestContentType.Raw => string.Empty,
             RestRequestContentType.UrlEncodedForm => new UrlEncodedFormRequestContent(),
             _ => throw new InvalidOperationException($"Invalid request content type {contentType}")
         };
@@ -171,7 +171,7 @@ public class RestOperationTemplateProvider : IOperationTemplateProvider<RestOper
 
     private bool TryGetYamlExampleContent(ImportedRestOperation? importedOperation, out string yamlContent)
     {
-        if (!TryGetTextExampleContent(RestRequestContentType.Json, importedOperation, out var content))
+        if (!TryGetTextExampleContent(RestRequestContentType.Yaml, importedOperation, out var content))
         {
             yamlContent = string.Empty;
             return false;
@@ -219,7 +219,7 @@ public class RestOperationTemplateProvider : IOperationTemplateProvider<RestOper
                 new()
                 {
                     ContentType = RestContentTypeMapper.GetDefaultMimeTypeForRequestContentType(RestRequestContentType.Json)!,
-                    Type = MultipartRequestContentType.Text,
+                    Type = MultipartRequestContentType.Raw,
                     TextContent = new MultipartTextContent
                     {
                         Content = EmptyJsonContent

@@ -12,7 +12,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
     /// </summary>
     public class EmptyRequestContentConverter : IRequestContentConverter
     {
-        public RestRequestContentType RequestContentType => RestRequestContentType.NoContent;
+        public RestRequestContentType RequestContentType => RestRequestContentType.None;
 
         public object ParseCurl(CurlCliOptions command)
         {

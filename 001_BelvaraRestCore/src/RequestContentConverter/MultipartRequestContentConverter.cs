@@ -47,7 +47,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
             _fileSystem = fileSystem;
         }
 
-        public RestRequestContentType RequestContentType => RestRequestContentType.FormData;
+        public RestRequestContentType RequestContentType => RestRequestContentType.Multipart;
 
         public object ParseCurl(CurlCliOptions command)
         {
@@ -68,7 +68,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
                     request.Entries.Add(new MultipartRequestContentEntry
                     {
                         Name = key,
-                        Type = MultipartRequestContentType.Text,
+                        Type = MultipartRequestContentType.Raw,
                         TextContent = new MultipartTextContent
                         {
                             Content = value,
@@ -84,7 +84,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
                     request.Entries.Add(new MultipartRequestContentEntry
                     {
                         Name = key,
-                        Type = MultipartRequestContentType.Text,
+                        Type = MultipartRequestContentType.Raw,
                         TextContent = new MultipartTextContent
                         {
                             Content = value,
@@ -196,7 +196,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
                 dataStream.Entries.Add(new MultipartRequestContentEntry
                 {
                     Name = parameter.Name,
-                    Type = MultipartRequestContentType.Text,
+                    Type = MultipartRequestContentType.Raw,
                     TextContent = new MultipartTextContent
                     {
                         Content = parameter.Data,

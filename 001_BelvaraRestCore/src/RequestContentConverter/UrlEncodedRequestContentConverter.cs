@@ -25,7 +25,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
             _templateService = templateService;
         }
 
-        public RestRequestContentType RequestContentType => RestRequestContentType.UrlEncoded;
+        public RestRequestContentType RequestContentType => RestRequestContentType.UrlEncodedForm;
 
         public object ParseCurl(CurlCliOptions command)
         {

@@ -59,7 +59,7 @@ public class RestOperationScriptApi
         var context = new RestScriptCallCompletedContext(
             new RestScriptResponse(headers, response, contentLoader),
             new RestScriptStatus(headers.Status),
-            response.DurationMillis,
+            (long)response.DurationMillis,
             _invokerScriptRunner.CreateScriptObject(RestKeyValueConverter.ConvertToDictionary(headers.Headers)),
             _invokerScriptRunner.CreateScriptObject(RestKeyValueConverter.ConvertToDictionary(trailers.Trailers)));
 

@@ -38,7 +38,7 @@ public class CurlRestTextImporter : ITextImporter<RestOperationDetail, RestReque
     public IOperationWithDetail<RestOperationDetail, RestRequest> CreateOperation(string text)
     {
         var command = CurlParser.Instance.Parse(text);
-        var operation = _operationFactory.Create("rest");
+        var operation = _operationFactory.Create("rest", null);
         // With no explicit request command, GET is used, which matches cURL's default.
         operation.Details.Method = command.RequestCommand ?? DefaultHttpMethod;
         operation.TypeHint = command.RequestCommand ?? DefaultHttpMethod;

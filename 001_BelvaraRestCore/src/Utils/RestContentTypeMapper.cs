@@ -49,7 +49,7 @@ internal static class RestContentTypeMapper
         ["application/pdf"] = RestResponseContentType.Pdf,
 
         // EventSource
-        ["text/event-stream"] = RestResponseContentType.ServerSentEvents
+        ["text/event-stream"] = RestResponseContentType.TextEventStream
     };
 
     private static readonly IReadOnlyDictionary<RestRequestContentType, string> RequestContentTypeToMimeTypeMap = new Dictionary<RestRequestContentType, string>()
@@ -57,8 +57,8 @@ internal static class RestContentTypeMapper
         [RestRequestContentType.Json] = "application/json",
         [RestRequestContentType.Xml] = "application/xml",
         [RestRequestContentType.Yaml] = "text/yaml",
-        [RestRequestContentType.FormData] = "multipart/form-data",
-        [RestRequestContentType.UrlEncoded] = "application/x-www-form-urlencoded"
+        [RestRequestContentType.Multipart] = "multipart/form-data",
+        [RestRequestContentType.UrlEncodedForm] = "application/x-www-form-urlencoded"
     };
 
     private static readonly Dictionary<string, RestRequestContentType> MimeTypeToRequestContentTypeMap = new(StringComparer.OrdinalIgnoreCase)
@@ -73,9 +73,9 @@ internal static class RestContentTypeMapper
         ["text/yaml"] = RestRequestContentType.Yaml,
         ["application/x-yaml"] = RestRequestContentType.Yaml,
 
-        ["multipart/form-data"] = RestRequestContentType.FormData,
+        ["multipart/form-data"] = RestRequestContentType.Multipart,
 
-        ["application/x-www-form-urlencoded"] = RestRequestContentType.UrlEncoded
+        ["application/x-www-form-urlencoded"] = RestRequestContentType.UrlEncodedForm
     };
 
     private static readonly Dictionary<string, string> MimeTypeToFileExtensionMap = new(StringComparer.OrdinalIgnoreCase)
@@ -127,7 +127,7 @@ internal static class RestContentTypeMapper
         var value = mediaType?.MediaType;
         // Defaults to Plain with the lowercased media type. The fields are set again below once
         // the type is recognized.
-        var result = new RestResponseContentTypeInfo(RestResponseContentType.Plain, value, value?.ToLowerInvariant(), false, false, mediaType?.CharSet);
+        var result = new RestResponseContentTypeInfo(RestResponseContentType.Unknown, value, value?.ToLowerInvariant(), false, false, mediaType?.CharSet);
 
         if (value == null)
         {
@@ -146,7 +146,7 @@ internal static class RestContentTypeMapper
         // A miss is retried with the suffix form. "application/problem+json" becomes
         // "application/json" and is treated as Json.
         var simplifiedMimeType = SimplifyMimeType(value);
-        result.Parsed = MimeTypeToResponseContentTypeMap.GetValueOrDefault(simplifiedMimeType, RestResponseContentType.Plain);
+        result.Parsed = MimeTypeToResponseContentTypeMap.GetValueOrDefault(simplifiedMimeType, RestResponseContentType.Unknown);
 
         result.Simplified = simplifiedMimeType;
         result.TextBased = IsTextBased(simplifiedMimeType, result.Parsed);
@@ -216,7 +216,7 @@ internal static class RestContentTypeMapper
     {
         if (textData is null)
         {
-            return RestResponseContentType.Plain;
+            return RestResponseContentType.Unknown;
         }
 
         textData = textData.Trim();
@@ -228,7 +228,7 @@ internal static class RestContentTypeMapper
         {
             return RestResponseContentType.Xml;
         }
-        return RestResponseContentType.Plain;
+        return RestResponseContentType.Unknown;
     }
 
     private static bool IsXml(string data)
@@ -283,8 +283,8 @@ internal static class RestContentTypeMapper
     private static bool IsTextBased(string simplifiedMimeType, RestResponseContentType contentType) =>
         contentType switch
         {
-            RestResponseContentType.Plain => simplifiedMimeType.StartsWith("text/", StringComparison.Ordinal),
-            RestResponseContentType.Json or RestResponseContentType.Xml or RestResponseContentType.Yaml or RestResponseContentType.Svg or RestResponseContentType.Html or RestResponseContentType.ServerSentEvents => true,
+            RestResponseContentType.Unknown => simplifiedMimeType.StartsWith("text/", StringComparison.Ordinal),
+            RestResponseContentType.Json or RestResponseContentType.Xml or RestResponseContentType.Yaml or RestResponseContentType.Svg or RestResponseContentType.Html or RestResponseContentType.TextEventStream => true,
             _ => IsStreamedText(simplifiedMimeType)
         };
 }

@@ -36,7 +36,7 @@ namespace Belvara.Rest.Core.Validation
         /// <summary>
         /// Reverse of ToObject; types not matched, including null, become OpenApiNull.
         /// </summary>
-        internal static IOpenApiAny ToOpenApiAny(object? obj)
+        internal static IOpenApiAny ToOpenApiAny(this object? obj)
         {
             return obj switch
             {

@@ -86,7 +86,7 @@ public class CliCollectionInvoker : CliInvoker<IReadOnlyCollection<string>>
 					throw new BelvaraCliException("Cancelled", ExitCodes.ProcessCancelled);
 				}
 
-				await InvokeOperation(operation, disableScripts, cancellationToken);
+				await InvokeOperation(operation, _projectAccessor.ActiveProject.ToRelPath(operation), disableScripts, cancellationToken);
 			}
 
 			// Not reached when an operation throws, so observers see no completion for that

@@ -58,27 +58,32 @@ public abstract class CliInvoker<TOptions>
 		this._cliOperationObserverBag.AllInvocationsCompleted();
 	}
 
-	protected async Task InvokeOperation(string operationPath, bool disableScripts, CancellationToken cancellationToken)
+	protected async Task InvokeOperation(string operationPath, string displayPath, bool disableScripts, CancellationToken cancellationToken)
 	{
 		// The invoker may return before the run's state settles, so completion is taken from the
-		// first StateChanged event. TrySetResult ignores any later state changes.
+		// first Done event. TrySetResult ignores any later state changes.
 		var operationInvocationCompleted = new TaskCompletionSource();
 
 		// The handlers are attached before Initialize so that no message or state change from the
 		// run is missed.
-		await using var scope = this._invokerScopeFactory.Create(operationPath);
-		scope.Invoker.MessageEvents += (_, e) => this._cliOperationObserverBag.Consume(e.Message);
-		scope.Invoker.StateChanged += (_, _) => operationInvocationCompleted.TrySetResult();
+		await using var scope = this._invokerScopeFactory.CreateOperationInvokerScope(operationPath, disableScripts, cancellationToken);
+		scope.ReceivedMessage += (_, e) => this._cliOperationObserverBag.Consume(e.Message);
+		scope.Done += (_, _) => operationInvocationCompleted.TrySetResult();
 
-		await scope.Invoker.Initialize(operationPath);
-		if (disableScripts)
+		this._cliOperationObserverBag.OperationInvocationStarting(displayPath);
+		try
 		{
-			scope.Invoker.SkipAllScripts();
+			await scope.Run();
+			// If Done never fires after Run, this await never completes.
+			await operationInvocationCompleted.Task;
+		}
+		catch (Exception ex)
+		{
+			this._cliOperationObserverBag.OperationInvocationFailed(displayPath, ex);
+			return;
 		}
 
-		await scope.Invoker.InvokeOperation(cancellationToken);
-		// If StateChanged never fires after InvokeOperation, this await never completes.
-		await operationInvocationCompleted.Task;
+		this._cliOperationObserverBag.OperationInvocationCompleted(scope.OperationState);
 	}
 
 	private void Cancel() => this._console.WriteLine("Cancelling...");

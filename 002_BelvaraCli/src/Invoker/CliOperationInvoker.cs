@@ -47,7 +47,7 @@ public class CliOperationInvoker : CliInvoker<IReadOnlyCollection<string>>
 				throw new BelvaraCliException("Cancelled", ExitCodes.Cancelled, false);
 			}
 
-			await this.InvokeOperation(operationPath, disableScripts, cancellationToken);
+			await this.InvokeOperation(operationPath, this._projectAccessor.ActiveProject.ToRelPath(operationPath), disableScripts, cancellationToken);
 		}
 	}
 }

@@ -26,7 +26,7 @@ public class ProjectCliMiddleware : ICliMiddleware
 	public async Task Invoke(InvocationContext ctx, Func<InvocationContext, Task> next)
 	{
 		var projectRequirement = BelvaraCommands.ProjectRequirement(ctx.ParseResult.CommandResult.Command);
-		if (projectRequirement == BelvaraProjectRequirement.None)
+		if (projectRequirement == BelvaraProjectRequirement.None || ctx.ParseResult.Errors.Count > 0)
 		{
 			await next(ctx);
 
@@ -39,7 +39,7 @@ public class ProjectCliMiddleware : ICliMiddleware
 		{
 			await _projectService.LoadProject(_options.ProjectPath);
 		}
-		catch (ProjectNotFoundException) when (_options.ProjectPath == "." && projectRequirement == BelvaraProjectRequirement.ProjectOptional)
+		catch (ProjectNotFoundException) when (_options.ProjectPath == "." && projectRequirement == BelvaraProjectRequirement.Optional)
 		{
 			// This is fine. We can run the command without anything.
 		}

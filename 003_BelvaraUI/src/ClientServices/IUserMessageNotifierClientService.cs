@@ -9,5 +9,5 @@ public interface IUserMessageNotifierClientService
     /// Broadcast call mode for new user messages.
     /// </summary>
     [BridgeClientMethod(BridgeClientServiceCallMode.Broadcast, null)]
-    void OnNewUserMessage(UserMessage userMessage);
+    void OnNewUserMessage(Core.Models.UserMessage userMessage);
 }

@@ -30,7 +30,7 @@ public sealed partial class SuggestionMapper : BaseMapper
         Deprecated = suggestion.Deprecated,
         HoverInfos = suggestion.HoverInfos,
         Parameters = suggestion.Parameters?.Select(x => MapToUiSuggestionParameter(x)).ToArray(),
-        Type = suggestion.Type,
+        Type = (Models.Suggestions.SuggestionType)suggestion.Type,
     };
 
     /// <summary>

@@ -22,7 +22,7 @@ public class AccountInfo
 
   public AccountKind? AccountKind { get; internal init; }
 
-  public SubscriptionPlan SubscriptionPlan { get; internal init; } = null!;
+  public SubscriptionPlan SubscriptionPlan { get; internal init; }
 
   public DateTime? Expiry { get; internal init; }
 
@@ -40,5 +40,5 @@ public class AccountInfo
   /// <summary>
   /// Null-forgiving default, so every creator must supply an activation state.
   /// </summary>
-  public AccountProductActivationState ActivationState { get; internal init; } = null!;
+  public AccountProductActivationState ActivationState { get; internal init; }
 }

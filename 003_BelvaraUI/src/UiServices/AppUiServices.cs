@@ -25,6 +25,7 @@ using Belvara.UI.Errors;
 using Belvara.UI.Suggestions;
 using Belvara.UI.Mapping;
 using Belvara.UI.Menu;
+using Belvara.UI.Operations;
 using Belvara.UI.Projects;
 using Belvara.UI.TextImporter;
 using Belvara.UI.Updater;
@@ -211,7 +212,7 @@ public class AppUiServices : IDisposable
         // here are disposed before the window exists.
         var theme = _serviceProvider.RunInNewScope(sp =>
         {
-            sp.GetRequiredService<AppInitializer>().Initialize(AppKind.UI);
+            sp.GetRequiredService<AppInitializer>().Initialize(AppKind.Ui);
             return sp.GetRequiredService<ThemeService>().Theme;
         });
         // The theme is applied before the main window is created so the first window opens with

@@ -239,7 +239,7 @@ public class WindowService : IDisposable
 
         // Elsewhere, System leaves colors unchanged here; ThemeUiService.ApplyTheme passes the
         // detected mode in that case.
-        if (theme != AppTheme.System)
+        if (theme != AppTheme.OsDefault)
         {
             ApplyEffectiveTheme(theme == AppTheme.Dark);
         }

@@ -43,14 +43,14 @@ public sealed class UpdateUiService : IDisposable
     public void InstallUpdate()
     {
         _installer.InstallUpdateIfNeeded(true);
-        Environment.Exit(0);
+        System.Environment.Exit(0);
     }
 
     public void ShowWhatsNew()
     {
         // Uses the release-notes page of the installed channel, and a general page when the
-        // channel is unknown.
-        var url = AutoUpdaterService.InstalledVersionReleaseChannel != AppReleaseChannel.Unknown
+        // channel is Stable.
+        var url = AutoUpdaterService.InstalledVersionReleaseChannel != AppReleaseChannel.Stable
             ? AutoUpdaterService.InstalledVersionReleaseChannel.GetReleaseNotesUrl()
             : "https://product.example/whats-new";
 

@@ -68,7 +68,7 @@ public sealed class AccountService : IAppStartedHook, IAccountService, IDisposab
         });
     }
 
-    AppStartedHookOrder IAppStartedHook.GetAppStartedExecutionOrder() => AppStartedHookOrder.FirstPhase;
+    AppStartedHookOrder IAppStartedHook.GetAppStartedExecutionOrder() => AppStartedHookOrder.AccountService;
 
     public async Task AppStarted()
     {

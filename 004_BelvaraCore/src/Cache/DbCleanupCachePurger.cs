@@ -12,9 +12,9 @@ namespace Belvara.Core.Cache
         }
 
         /// <summary>
-        /// Normal priority places this purger among the other purgers.
+        /// Runs after the other purgers, so the rows they deleted are compacted away.
         /// </summary>
-        public CachePurgerPriority Priority => CachePurgerPriority.Normal;
+        public CachePurgerPriority Priority => CachePurgerPriority.CleanUpDatabase;
 
         public Task Purge()
         {

@@ -134,7 +134,7 @@ public class CollectionInvokerScope : IAsyncDisposable
         var relOperationPath = _collection!.Operations[index];
         var absoluteOperationPath = _collection.ToAbsPath(relOperationPath);
 
-        _activeOperationInvoker = _invokerFactory.CreateOperationInvokerScope(absoluteOperationPath);
+        _activeOperationInvoker = _invokerFactory.CreateOperationInvokerScope(absoluteOperationPath, false);
 
         // Hides the per-operation status messages while it runs, so only the collection message
         // shows.

@@ -1,7 +1,6 @@
 using Belvara.Common;
 using Belvara.Core.Api.Invoker;
 using Belvara.Core.Api.Invoker.State;
-using Belvara.Core.Api.Util;
 using Belvara.Core.Importer;
 using Belvara.Core.Operations;
 using Belvara.Core.Tracing;
@@ -199,7 +198,7 @@ public sealed class InvokerScope : IAsyncDisposable
     // Done fires only for terminal states, once per such transition, after StateChanged.
     switch (args.State)
     {
-      case OperationInvocationState.Done:
+      case OperationInvocationState.Completed:
       case OperationInvocationState.Cancelled:
       case OperationInvocationState.Failed:
         Done?.Invoke(this, args);

@@ -19,8 +19,11 @@ public class OperationCollectionInvocationStateEventArgs(
 /// <summary>
 /// A message from one operation in a collection run, tagged with its index and path.
 /// </summary>
-public class OperationCollectionOperationMessageEventArgs : MessageEventArgs
+public class OperationCollectionOperationMessageEventArgs(
+  int operationIndex,
+  string operationPath,
+  MessageEventArgs e) : MessageEventArgs(e.Message)
 {
-  public int OperationIndex { get; }
-  public string OperationPath { get; }
+  public int OperationIndex { get; } = operationIndex;
+  public string OperationPath { get; } = operationPath;
 }

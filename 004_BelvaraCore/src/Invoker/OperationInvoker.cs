@@ -165,7 +165,7 @@ public class OperationInvoker : IAsyncDisposable
   {
     if (CancellationToken.IsCancellationRequested) return Task.CompletedTask;
 
-    SetState(OperationInvocationState.Running);
+    SetState(OperationInvocationState.Sending);
 
     _statusMessage = StatusMessageService.InProgress(
       new StatusMessageCategoryId(StatusMessageCategory.InvokingOperation, Id),
@@ -180,11 +180,11 @@ public class OperationInvoker : IAsyncDisposable
   {
     // Events are flushed before the history entry is written so it includes them.
     await EventTracer.StopListeningAndFlushEvents();
-    await StoreInHistory(HistoryEntryState.Success);
+    await StoreInHistory(HistoryEntryState.Completed);
 
     _statusMessage?.Success();
 
-    SetState(OperationInvocationState.Done);
+    SetState(OperationInvocationState.Completed);
   }
 
   protected async Task OnCancelled()
@@ -235,7 +235,7 @@ public class OperationInvoker : IAsyncDisposable
     _storedInHistory = true;
 
     var histService = _serviceProvider.GetRequiredService<History.HistoryService>();
-    await histService.CreateEntry(Operation, state, _invokerState?.InvokerMessages);
+    await histService.CreateEntry(Operation, state, _invokerState?.InvokerMessages ?? []);
   }
 
   private void SetState(OperationInvocationState state)

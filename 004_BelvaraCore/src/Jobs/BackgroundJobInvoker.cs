@@ -22,5 +22,9 @@ namespace Belvara.Core.Jobs
             Task.Run(Start).ConfigureAwait(false);
             return Task.CompletedTask;
         }
+
+        protected override TimeSpan JobStartDelay { get; }
+
+        protected override TimeSpan JobInterval { get; }
     }
 }

@@ -36,7 +36,7 @@ public record AppInfo
 
     public string OSDescription { get; } = RuntimeInformation.OSDescription;
 
-    public OperatingSystem OSVersion { get; } = Environment.OSVersion;
+    public OperatingSystem OSVersion { get; } = System.Environment.OSVersion;
 
     public Architecture OSArch { get; } = RuntimeInformation.OSArchitecture;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Belvara.Core.Api.Event;
 using Belvara.Core.Api.Operations;
 using Belvara.Core.Exceptions;
 using Belvara.Core.Projects;

@@ -1,4 +1,3 @@
-using Belvara.Core.Api.Event;
 using Belvara.Core.Exceptions;
 using Belvara.Core.Projects;
 using Belvara.Data;

@@ -62,7 +62,7 @@ public class OperationService : IFileWatcher, IOperationService
     }
 
     /// <summary>
-    /// Called by the file watcher; the event is raised with internalExternalEvent set to true so
+    /// Called by the file watcher; the event is raised with external set to true so
     /// listeners can tell it apart from changes made through this service.
     /// </summary>
     public async Task FileCreated(string path)
@@ -71,7 +71,7 @@ public class OperationService : IFileWatcher, IOperationService
         {
             var operation = await LoadOperation(path);
 
-            _events.OnOperationCreated(operation, internalExternalEvent: true);
+            _events.OnOperationCreated(operation, external: true);
         }
         catch (FileNotFoundException)
         {
@@ -84,7 +84,7 @@ public class OperationService : IFileWatcher, IOperationService
         {
             var operation = await LoadOperation(path);
 
-            _events.OnOperationChanged(operation, internalExternalEvent: true);
+            _events.OnOperationChanged(operation, external: true);
         }
         catch (FileNotFoundException)
         {
@@ -101,7 +101,7 @@ public class OperationService : IFileWatcher, IOperationService
         await _historyStorage.MoveOperation(_projectAccessor.ActiveProject, oldPath, newPath);
         await _operationCollectionService.MoveOperation(_projectAccessor.ActiveProject, oldPath, newPath);
 
-        _events.OnOperationMoved(new MoveInformation(oldPath, newPath, _projectAccessor.ActiveProject), internalExternalEvent: true);
+        _events.OnOperationMoved(new MoveInformation(oldPath, newPath, _projectAccessor.ActiveProject), external: true);
     }
 
     /// <summary>
@@ -110,8 +110,8 @@ public class OperationService : IFileWatcher, IOperationService
     /// </summary>
     public Task FileDeleted(string path)
     {
-        _events.OnOperationStartDeleting(path, internalExternalEvent: true);
-        _events.OnOperationDeleted(path, internalExternalEvent: true);
+        _events.OnOperationStartDeleting(path, external: true);
+        _events.OnOperationDeleted(path, external: true);
 
         return Task.CompletedTask;
     }
@@ -148,14 +148,14 @@ public class OperationService : IFileWatcher, IOperationService
         {
             // The start event is raised before loading, so if loading or deleting throws,
             // listeners have already seen a start event with no matching deleted event.
-            _events.OnOperationStartDeleting(path, internalExternalEvent: false);
+            _events.OnOperationStartDeleting(path, external: false);
 
             var operation = await LoadOperationWithDetails(path);
 
             await _storage.DeleteOperation(operation);
             await _historyStorage.DeleteEntries(_projectAccessor.ActiveProject, operation.Path);
 
-            _events.OnOperationDeleted(path, internalExternalEvent: false);
+            _events.OnOperationDeleted(path, external: false);
         }
     }
 
@@ -197,7 +197,7 @@ public class OperationService : IFileWatcher, IOperationService
 
         await _storage.CreateOperation(_projectAccessor.ActiveProject, operation);
 
-        _events.OnOperationCreated(operation, internalExternalEvent: false);
+        _events.OnOperationCreated(operation, external: false);
     }
 
     public async Task StoreOperation(IOperationWithDetail operation)
@@ -210,7 +210,7 @@ public class OperationService : IFileWatcher, IOperationService
 
         await _storage.StoreOperationDetail(_projectAccessor.ActiveProject, operation);
 
-        _events.OnOperationChanged(operation, internalExternalEvent: false);
+        _events.OnOperationChanged(operation, external: false);
     }
 
     public Task<T> LoadOperation<T>(string path)
@@ -300,7 +300,7 @@ public class OperationService : IFileWatcher, IOperationService
         await _historyStorage.MoveOperation(_projectAccessor.ActiveProject, oldPath, newPath);
         await _operationCollectionService.MoveOperation(_projectAccessor.ActiveProject, oldPath, newPath);
 
-        _events.OnOperationMoved(new MoveInformation(oldPath, newPath, _projectAccessor.ActiveProject), internalExternalEvent: false);
+        _events.OnOperationMoved(new MoveInformation(oldPath, newPath, _projectAccessor.ActiveProject), external: false);
     }
 
     public async Task DuplicateOperation(string sourcePath, string targetPath)
@@ -318,7 +318,7 @@ public class OperationService : IFileWatcher, IOperationService
 
         await _storage.DuplicateOperation(_projectAccessor.ActiveProject, operation, targetOperation);
 
-        _events.OnOperationCreated(targetOperation, internalExternalEvent: false);
+        _events.OnOperationCreated(targetOperation, external: false);
     }
 
     public async Task ResetOperations(IEnumerable<string> paths)
@@ -329,7 +329,7 @@ public class OperationService : IFileWatcher, IOperationService
             _operationTemplateProviderAdapter.GetRequiredAdapter(operation.InvokerName).ResetOperation(operation);
             await _storage.StoreOperationDetail(_projectAccessor.ActiveProject, operation);
 
-            _events.OnOperationChanged(operation, internalExternalEvent: false);
+            _events.OnOperationChanged(operation, external: false);
         }
     }
 

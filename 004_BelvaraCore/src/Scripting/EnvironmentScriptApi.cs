@@ -3,7 +3,7 @@ using Belvara.Core.Api.Scripting;
 using Belvara.Core.Api.Typings;
 using Belvara.Core.Invoker;
 using Belvara.Core.Projects;
-using Data = Belvara.Data.Models;
+using DataModels = Belvara.Data.Models;
 
 namespace Belvara.Core.Scripting;
 
@@ -27,12 +27,12 @@ public class EnvironmentContainerScriptApi
 [BuildXmlDocs]
 public class EnvironmentScriptApi
 {
-    private readonly Data.Environment _environment;
+    private readonly DataModels.Environment _environment;
     private readonly ScriptRunner _scriptRunner;
 
     private object? _environmentContent;
 
-    public EnvironmentScriptApi(Data.Environment environment, ScriptRunner scriptRunner)
+    public EnvironmentScriptApi(DataModels.Environment environment, ScriptRunner scriptRunner)
     {
         _environment = environment;
         _scriptRunner = scriptRunner;

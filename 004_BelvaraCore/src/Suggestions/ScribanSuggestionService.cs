@@ -106,7 +106,7 @@ public sealed class ScribanSuggestionService : ISuggestionProvider, IDisposable
         // A node that is not itself an argument, or a cursor past the end, points at the slot
         // after the last argument; with two arguments typed that is index 2.
         var currentArgumentIndex = !isAfterAst
-            ? closestFunction.Arguments.IndexOf(closestNode) ?? closestFunction.Arguments.Count
+            ? closestNode is ScriptExpression argument && closestFunction.Arguments.IndexOf(argument) is >= 0 and var index ? index : closestFunction.Arguments.Count
             : closestFunction.Arguments.Count;
 
         // In a pipe the piped value fills the first parameter, so it is dropped from the shown
@@ -245,7 +245,7 @@ public sealed class ScribanSuggestionService : ISuggestionProvider, IDisposable
         var processedMemberNames = new HashSet<string>();
         processedMemberNames.AddRange(IgnoredMemberNames);
 
-        return this._templateService.BuildScribanObjects(includeUserFunctions: true)
+        return this._templateService.BuildScribanObjects(includeScribanBuiltIn: true)
             .Reverse() // Reverse to make sure user functions take precedence over built-in functions
             .SelectMany(x => this.BuildSuggestions(x, new Stack<string>(), processedMemberNames))
             .OrderBy(x => x.FullName)

@@ -87,7 +87,7 @@ public sealed class TelemetryService : IAsyncDisposable, IDisposable
             appInfoService.SetTelemetryEnabled(enabled));
     }
 
-    internal void Init(AppInfo appInfo)
+    internal void Init(Models.AppInfo appInfo)
     {
         // Only the first call takes effect; a non-empty id marks the service as already
         // initialised.

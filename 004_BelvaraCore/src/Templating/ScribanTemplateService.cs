@@ -99,7 +99,7 @@ public sealed class ScribanTemplateService : ITemplateService, IDisposable
 		}
 
 		// Builtins are pushed at top level; every other provider is nested under its script name.
-		if (provider.ScribanKey == ScribanKey.CurrentBuiltins)
+		if (provider.ScribanKey == ScribanKey.EnvironmentDeprecatedDirectAccess)
 		{
 			this._scriptObjects[provider.ScribanKey] = obj;
 			return;

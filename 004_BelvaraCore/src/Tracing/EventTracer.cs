@@ -64,7 +64,7 @@ namespace Belvara.Core.Tracing
 
             _belvaraMetaEventsForMetaEvent = new();
             foreach (var eventType in InvokerEventTracer.EventTypeConfigs
-                .Where(x => x.Value.Flags.HasFlag(EventTypeTracingFlags.MetaEvent))
+                .Where(x => x.Value.Flags.HasFlag(EventTypeTracingFlags.HasMetaEvent))
                 .Select(x => x.Key))
             {
                 _belvaraMetaEventsForMetaEvent[eventType] = Channel.CreateUnbounded<EventWrittenEventArgs>();
@@ -171,7 +171,7 @@ namespace Belvara.Core.Tracing
             var isBelvaraEvent = IsBelvaraEventSource(eventData.EventSource);
 
             // Events from other sources pass only with the Tracing flag and while not paused.
-            if (!isBelvaraEvent && (_ignoreNonBelvaraEvents || !EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.Tracing))) return;
+            if (!isBelvaraEvent && (_ignoreNonBelvaraEvents || !EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.Logged))) return;
 
             // The allowed set is shared by the threads that write events, so the check and the add
             // must be atomic.
@@ -189,9 +189,9 @@ namespace Belvara.Core.Tracing
                 AllowActivityId(eventData.RelatedActivityId);
 
                 // Excluded events still widen the allowed IDs above; only reporting is skipped.
-                if (EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.ExcludeFromTrace)) return;
+                if (EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.Hidden)) return;
 
-                if (isBelvaraEvent && EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.MetaEvent))
+                if (isBelvaraEvent && EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.HasMetaEvent))
                 {
                     // With meta processing off, meta events are dropped, so no real event waits
                     // for them.
@@ -214,7 +214,7 @@ namespace Belvara.Core.Tracing
             {
                 if (!InvokerEventTracer.MetaEventProcessingEnabled
                     || eventData.EventName is null
-                    || !EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.MetaEvent))
+                    || !EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.HasMetaEvent))
                 {
                     ProcessEvent(eventData);
                     continue;
@@ -282,7 +282,7 @@ namespace Belvara.Core.Tracing
             _onTraceMessage?.Invoke(message);
 
             // Timing messages follow the trace message and reuse its duration.
-            if (EventTypeConfigHasFlag(eventData.Event.EventName, EventTypeTracingFlags.Timing))
+            if (EventTypeConfigHasFlag(eventData.Event.EventName, EventTypeTracingFlags.Timed))
             {
                 _onTimingMessage?.Invoke(CreateTimingMessage(eventData, startEvent, message));
             }
@@ -368,7 +368,7 @@ namespace Belvara.Core.Tracing
             // and end offset 1250.
             var firstEventTimeStamp = _firstTimingMessageTimeStamp ??= startTimeStamp;
 
-            var isPointInTime = EventTypeConfigHasFlag(eventData.Event.EventName, EventTypeTracingFlags.PointInTime);
+            var isPointInTime = EventTypeConfigHasFlag(eventData.Event.EventName, EventTypeTracingFlags.TimedPointInTime);
 
             // A start event has no end yet and is sent as a running bar at its own time stamp.
             if (eventData.Event.Opcode == EventOpcode.Start)

@@ -56,7 +56,7 @@ public class UserMessageNotifierService
             //// Then skip showing message
             if (!message.Options.ShowForNewAndUpdatedInstallations &&
                 _appInfoService.AppInfo.LaunchInfo is
-                    AppLaunchInfo.LaunchedNormallyInstalled or AppLaunchInfo.UpdatedInstalled)
+                    AppLaunchInfo.FirstLaunchAfterInstallation or AppLaunchInfo.FirstLaunchAfterUpdate)
             {
                 return;
             }

@@ -1,10 +1,11 @@
 using Belvara.Data;
 using Belvara.Data.Models;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Belvara.Core.Utils;
 
 /// <summary>
-/// Holds a service provider; it exposes no members yet.
+/// Reads and stores window placements, each call in its own scope.
 /// </summary>
 public class WindowInformationService
 {
@@ -14,4 +15,10 @@ public class WindowInformationService
     {
         _serviceProvider = serviceProvider;
     }
+
+    public WindowInformation GetWindowInformation(string name)
+        => _serviceProvider.RunInNewScope<WindowInformationStorage, WindowInformation>(x => x.GetWindowInformation(name));
+
+    public void StoreWindowInformation(WindowInformation windowInformation)
+        => _serviceProvider.RunInNewScope<WindowInformationStorage>(x => x.StoreWindowInformation(windowInformation));
 }

@@ -84,7 +84,7 @@ public abstract partial class BaseGrpcImporter<TOptions> : IImporter<TOptions, G
         return this.IsCacheUpToDate(importStream, cacheKey);
     }
 
-    public IEnumerable<(string FileName, string FullName)> BuildMissingOperations(
+    public IEnumerable<(string OperationPath, string ImportId)> BuildMissingOperations(
         IImportStream<TOptions> importStream, IEnumerable<IOperationWithDetail<GrpcOperationDetail, GrpcRequest>> existingOperations)
     {
         var allMethodNames = _protoRegistryAccessor.GetMethodNamesForImportStream(importStream.Id);

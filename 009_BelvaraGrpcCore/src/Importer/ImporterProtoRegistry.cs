@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using Google.Protobuf;
 using Google.Protobuf.Reflection;
 
 namespace Belvara.Grpc.Core.Importer;

@@ -13,7 +13,6 @@ using Belvara.Grpc.Core.Scripting;
 using Belvara.Grpc.Core.Tracing;
 using Belvara.Grpc.Core.Utils;
 using Belvara.Grpc.Data.Models;
-using Belvara.Grpc.Data.Models.Operations;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using MethodType = Grpc.Core.MethodType;

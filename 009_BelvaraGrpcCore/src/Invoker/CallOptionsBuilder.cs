@@ -72,7 +72,7 @@ public class CallOptionsBuilder
     {
         // Only header-based auth adds a value; it is appended after the user metadata, so an
         // "Authorization" entry supplied by the user is kept next to it.
-        if (authState is { AuthType: AuthType.Header })
+        if (authState is { AuthType: AuthType.ComputedValue })
         {
             metadata.Add(AuthMetaKey, authState.State.PrefixedAuthValue);
         }

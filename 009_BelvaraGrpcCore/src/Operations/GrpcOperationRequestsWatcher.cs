@@ -47,7 +47,7 @@ public class GrpcOperationRequestsWatcher : IProjectFilesWatcher, IGrpcOperation
             return Task.CompletedTask;
         }
 
-        _events.OnOperationChanged(_watchedOperation, forceReload: true);
+        _events.OnOperationChanged(_watchedOperation, external: true);
 
         return Task.CompletedTask;
     }

@@ -77,7 +77,7 @@ public class ProtoDeclarationStringSerializer
 
         // A map's synthetic entry message is never written, so a type nested under it is moved up
         // to the message that declares the map.
-        if (containingType is not null && containingType.IsMapEntry())
+        if (containingType is not null && containingType.IsMapEntry)
         {
             containingType = containingType.ContainingType;
         }

@@ -51,6 +51,17 @@ public class GrpcInvokerTracer : InvokerEventTracer
     private readonly TaskCompletionSource<DateTimeOffset> _callEndTaskCompletionSource = new();
     private readonly DateTimeOffset _callStartFallback;
 
+    /// <summary>
+    /// In a request/response call the single request goes out with the request itself, so its
+    /// sent event says nothing about timing; in a client-streaming call the same holds for the
+    /// single response. Such events are kept out of the timings.
+    /// </summary>
+    public GrpcInvokerTracer(TimeProvider timeProvider, bool requestResponse, bool clientStreaming)
+        : base(FilterEventConfigs(requestResponse, clientStreaming))
+    {
+        _callStartFallback = timeProvider.GetLocalNow();
+    }
+
     public DateTimeOffset GetCallStartTime()
     {
         // Before the CallStart event arrives, the fallback start time is used.
@@ -114,8 +125,8 @@ public class GrpcInvokerTracer : InvokerEventTracer
     }
 
     /// <summary>
-    /// For unreliable message events, clears both SuppressMetrics and ShowInTimings on a copy, so
-    /// the shared static table stays unchanged.
+    /// For unreliable message events, clears both Timed and TimedPointInTime on a copy, so the
+    /// shared static table stays unchanged.
     /// </summary>
     private static IReadOnlyDictionary<string, EventTypeTracingConfig> FilterEventConfigs(
         bool isMessageSentEventUnreliable, bool isMessageReceivedEventUnreliable)
@@ -132,7 +143,7 @@ public class GrpcInvokerTracer : InvokerEventTracer
             var messageSentConfig = eventTypeConfigs["MessageSent"];
             eventTypeConfigs["MessageSent"] = messageSentConfig with
             {
-                Flags = messageSentConfig.Flags & ~EventTypeTracingFlags.SuppressMetrics & ~EventTypeTracingFlags.ShowInTimings,
+                Flags = messageSentConfig.Flags & ~EventTypeTracingFlags.Timed & ~EventTypeTracingFlags.TimedPointInTime,
             };
         }
 
@@ -141,7 +152,7 @@ public class GrpcInvokerTracer : InvokerEventTracer
             var messageReceivedConfig = eventTypeConfigs["MessageReceived"];
             eventTypeConfigs["MessageReceived"] = messageReceivedConfig with
             {
-                Flags = messageReceivedConfig.Flags & ~EventTypeTracingFlags.SuppressMetrics & ~EventTypeTracingFlags.ShowInTimings,
+                Flags = messageReceivedConfig.Flags & ~EventTypeTracingFlags.Timed & ~EventTypeTracingFlags.TimedPointInTime,
             };
         }
 

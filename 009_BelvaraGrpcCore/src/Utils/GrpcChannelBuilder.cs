@@ -130,7 +130,7 @@ public class GrpcChannelBuilder(ICertificateProvider certificateProvider)
     /// gRPC-Web modes are forced onto HTTP/1.1; plain mode keeps the client's default.
     /// </summary>
     private HttpMessageHandler AddGrpcModeHandling(HttpMessageHandler handler, IGrpcChannelOptions options) =>
-        options.Mode is GrpcMode.Plain
+        options.Mode is GrpcMode.Grpc
             ? handler
             : new GrpcWebHandler(options.Mode.ToGrpcWebMode(), handler) { HttpVersion = HttpVersion.Version11 };
 
@@ -140,12 +140,12 @@ public class GrpcChannelBuilder(ICertificateProvider certificateProvider)
     /// </summary>
     private HttpClientHandler AddAuthHandling(HttpClientHandler handler, IGrpcChannelOptions channelOptions, IOperationAuthState? authState)
     {
-        if (authState?.AuthType is not AuthType.ClientCredentials)
+        if (authState?.AuthType is not AuthType.SystemCredentials)
         {
             return handler;
         }
 
-        if (channelOptions.Mode is GrpcMode.Plain)
+        if (channelOptions.Mode is GrpcMode.Grpc)
         {
             throw new SystemCredentialsNotSupportedException();
         }
@@ -155,7 +155,7 @@ public class GrpcChannelBuilder(ICertificateProvider certificateProvider)
     }
 
     private HttpMessageHandler AddInnerAuthHandling(HttpMessageHandler handler, IOperationAuthState? authState) =>
-        authState?.AuthType is not AuthType.ClientCredentials
+        authState?.AuthType is not AuthType.SystemCredentials
             ? handler
             : new GssApiRethrowHttpHandler(new FixedHttpVersionMessageHandler(HttpVersion.Version11, HttpVersionPolicy.RequestVersionOrLower, handler));
 

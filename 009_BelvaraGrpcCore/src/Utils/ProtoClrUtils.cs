@@ -94,7 +94,7 @@ internal static class ProtoClrUtils
         return field.FieldType != FieldType.Message ? NewClrInstance(field.FieldType) : null;
     }
 
-    internal static Type ClrType(FieldType fieldType) => fieldType switch
+    internal static Type ClrType(this FieldType fieldType) => fieldType switch
     {
         FieldType.Double => typeof(double),
         FieldType.Float => typeof(float),

@@ -45,9 +45,9 @@ public class CurlParserTests
     [Fact]
     public void FormFields()
     {
-        var options = CurlParser.Instance.Parse("curl http://127.0.0.1 -F name=value -F 'file=@/tmp/a b.txt' --form-string x=y");
+        var options = CurlParser.Instance.Parse("curl http://127.0.0.1 -F name=value -F 'file=@files/a b.txt' --form-string x=y");
 
-        Assert.Equal(["name=value", "file=@/tmp/a b.txt"], options.FormFields);
+        Assert.Equal(["name=value", "file=@files/a b.txt"], options.FormFields);
         Assert.Equal(["x=y"], options.FormFieldStrings);
         Assert.Null(options.Data);
     }

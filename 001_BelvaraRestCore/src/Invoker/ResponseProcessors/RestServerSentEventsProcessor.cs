@@ -3,6 +3,7 @@ using Belvara.Rest.Core.Operations.ResponseFormatters;
 using Belvara.Rest.Core.Scripting;
 using Belvara.Rest.Core.Tracing;
 using Belvara.Rest.Core.Utils;
+using Belvara.Rest.Data.Models;
 
 namespace Belvara.Rest.Core.Invoker.ResponseProcessors;
 

@@ -9,7 +9,7 @@ namespace Belvara.Cli.Commands.Collections;
 /// Runs the chosen collections, optionally with scripts disabled and with a JUnit report written to
 /// a file.
 /// </summary>
-[Command("collection invoke", "Invokes (runs) a single collection or a set of collections", BelvaraProjectRequirement.AtLeastOne, "collection invoke -p ./my-directory/my-project.krproj my-collection.krcol")]
+[Command("collection invoke", "Invokes (runs) a single collection or a set of collections", BelvaraProjectRequirement.Required, "collection invoke -p ./my-directory/my-project.krproj my-collection.krcol")]
 public class InvokeCollectionCommand : ICommand
 {
     private readonly CliCollectionInvoker _cliInvoker;

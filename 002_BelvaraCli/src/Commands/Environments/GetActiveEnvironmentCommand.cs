@@ -8,7 +8,7 @@ namespace Belvara.Cli.Commands.Environments;
 /// Prints the active environment's name, or a fixed message when none is active; neither case is
 /// treated as an error.
 /// </summary>
-[Command("environment get-active", "Gets the active environment", BelvaraProjectRequirement.AtLeastOne, "environment get-active -p ./my-project.krproj")]
+[Command("environment get-active", "Gets the active environment", BelvaraProjectRequirement.Required, "environment get-active -p ./my-project.krproj")]
 public class GetActiveEnvironmentCommand : ICommand
 {
     private readonly EnvironmentService _environmentService;

@@ -8,7 +8,7 @@ namespace Belvara.Cli.Commands.Environments;
 /// Writes one environment name per line in the order the service returns them; an empty project
 /// prints nothing.
 /// </summary>
-[Command("environment list", "Lists all environments", BelvaraProjectRequirement.AtLeastOne, "environment list -p /projects/my-project.krproj")]
+[Command("environment list", "Lists all environments", BelvaraProjectRequirement.Required, "environment list -p /projects/my-project.krproj")]
 public class ListEnvironmentsCommand : ICommand
 {
     private readonly EnvironmentService _environmentService;

@@ -8,7 +8,7 @@ namespace Belvara.Cli.Commands.Environments;
 /// <summary>
 /// Switches the active environment by name and confirms on the console.
 /// </summary>
-[Command("environment set-active", "Sets an environment as the active environment", BelvaraProjectRequirement.AtLeastOne, "environment set-active -p /projects/my-project.krproj Production")]
+[Command("environment set-active", "Sets an environment as the active environment", BelvaraProjectRequirement.Required, "environment set-active -p /projects/my-project.krproj Production")]
 public class SetActiveEnvironmentCommand : ICommand
 {
     private readonly EnvironmentService _environmentService;

@@ -7,7 +7,7 @@ using Belvara.Data.Models;
 
 namespace Belvara.Cli.Commands.Operations;
 
-[global::Belvara.CliGenerator.Abstractions.Command("operation invoke", "Invokes a single operation or a set of operations", K.BelvaraProjectRequirement.WithoutEnvironment, "operation invoke -p ./my-directory/my-project.krproj 'gRPC/**'")]
+[global::Belvara.CliGenerator.Abstractions.Command("operation invoke", "Invokes a single operation or a set of operations", K.BelvaraProjectRequirement.Required, "operation invoke -p ./my-directory/my-project.krproj 'gRPC/**'")]
 public class InvokeOperationCommand : global::Belvara.CliGenerator.Abstractions.ICommand
 {
 	readonly CliOperationInvoker _cliInvoker;

@@ -50,7 +50,7 @@ public class ScribanFakerApiProvider : IScribanApiProvider
         obj.SetValue(
             nameof(Faker.Commerce).ToLowerInvariant(), ScribanObjectBuilder.BuildForMethods(new Commerce()), true);
         obj.SetValue(
-            nameof(Faker.Database).ToLowerInvariant(), ScribanObjectBuilder.BuildForMethods(new Database()), true);
+            nameof(Faker.Database).ToLowerInvariant(), ScribanObjectBuilder.BuildForMethods(new Bogus.DataSets.Database()), true);
         obj.SetValue(
             nameof(Faker.Vehicle).ToLowerInvariant(), ScribanObjectBuilder.BuildForMethods(new Vehicle()), true);
         obj.SetValue(nameof(Faker.Music).ToLowerInvariant(), ScribanObjectBuilder.BuildForMethods(new Music()), true);

@@ -68,7 +68,7 @@ public class GrpCurlTextImporter : ITextImporter<GrpcOperationDetail, GrpcReques
     private void ApplyEndpoint(GrpCurlOptions options, IOperationWithDetail<GrpcOperationDetail, GrpcRequest> operation)
     {
         this._templateProvider.ApplyTemplate(operation, options.Method);
-        operation.Details.Endpoint = options.Endpoint;
+        operation.Details.Endpoint = (options.PlainText == true ? "http://" : "https://") + options.Endpoint;
 
         if (options.Insecure.HasValue)
         {

@@ -12,7 +12,7 @@ namespace Belvara.Core.Auth.Handler.JwtProfile;
 /// Obtains an access token with the JWT bearer grant, signing the assertion itself with an RSA
 /// private key.
 /// </summary>
-public class JwtProfileHandler
+public class JwtProfileHandler : IAuthHandler<JwtProfileOptions, TokenAuthState>
 {
     private const string JwtBearerGrant = "urn:ietf:params:oauth:grant-type:jwt-bearer";
 

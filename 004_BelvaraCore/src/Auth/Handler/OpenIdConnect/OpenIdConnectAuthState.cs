@@ -7,6 +7,10 @@ using IdentityModel.OidcClient;
 
 public class OpenIdConnectAuthState : TokenAuthState, IChallengedAuthState
 {
+    public OpenIdConnectLoginState LoginState { get; set; } = new();
+
+    public ProviderInformation? ProviderInformation { get; set; }
+
     public Uri? LoginUrl => this.LoginState.LoginUrl;
 
     public Uri? LoginEndBaseUrl => this.LoginState.RedirectUri;

@@ -97,9 +97,9 @@ public partial class OpenIdConnectHandler(HttpClient client, ILogger<OpenIdConne
         };
 
         var tokenResponse = await client.RequestRefreshTokenAsync(request);
-        // The refresh response is applied with newRefreshTokenProvided false, unlike the other
-        // grants, so the stored refresh token is treated differently from a fresh sign-in.
-        state.SetFromTokenResponse(tokenResponse, options.ApiTokenType, newRefreshTokenProvided: false);
+        // The refresh response is applied with reset false, unlike the other grants, so the stored
+        // refresh token is kept when the response brings no new one.
+        state.SetFromTokenResponse(tokenResponse, options.ApiTokenType, reset: false);
 
         return true;
     }

@@ -11,8 +11,8 @@ namespace Belvara.Core.Auth.Handler.System
         public override string Name => ProviderName;
 
         /// <summary>
-        /// Overrides the base Header type, because this handler changes the request itself.
+        /// Overrides the base ComputedValue type, because this handler changes the request itself.
         /// </summary>
-        public override AuthType AuthType => AuthType.RequestModifier;
+        public override AuthType AuthType => AuthType.SystemCredentials;
     }
 }

@@ -40,4 +40,45 @@ public static class ServiceProviderExtensions
         // failure therefore never skips disposal of scoped services.
         exceptionDispatchInfo?.Throw();
     }
+
+    public static void RunInNewScope<TService>(this IServiceProvider sp, Action<TService> action)
+        where TService : notnull
+    {
+        using var scope = sp.CreateScope();
+        action(scope.ServiceProvider.GetRequiredService<TService>());
+    }
+
+    public static async Task RunInNewScope<TService>(this IServiceProvider sp, Func<TService, Task> action)
+        where TService : notnull
+    {
+        await using var scope = sp.CreateAsyncScope();
+        await action(scope.ServiceProvider.GetRequiredService<TService>());
+    }
+
+    public static TResult RunInNewScope<TService, TResult>(this IServiceProvider sp, Func<TService, TResult> func)
+        where TService : notnull
+    {
+        using var scope = sp.CreateScope();
+        return func(scope.ServiceProvider.GetRequiredService<TService>());
+    }
+
+    public static async Task<TResult> RunInNewScope<TService, TResult>(this IServiceProvider sp, Func<TService, Task<TResult>> func)
+        where TService : notnull
+    {
+        await using var scope = sp.CreateAsyncScope();
+        return await func(scope.ServiceProvider.GetRequiredService<TService>());
+    }
+
+    public static TResult RunInNewScope<TResult>(this IServiceProvider sp, Func<IServiceProvider, TResult> func)
+    {
+        using var scope = sp.CreateScope();
+        return func(scope.ServiceProvider);
+    }
+
+    /// <summary>
+    /// Same as the scoped run, for callers that only need one service for one piece of work.
+    /// </summary>
+    public static Task WithService<TService>(this IServiceProvider sp, Func<TService, Task> action)
+        where TService : notnull
+        => sp.RunInNewScope<TService>(action);
 }

@@ -1,0 +1,7 @@
+namespace Belvara.Rest.Core.Models;
+
+public enum RestResponseFormat
+{
+    Raw,
+    Formatted
+}

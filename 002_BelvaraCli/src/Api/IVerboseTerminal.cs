@@ -1,0 +1,7 @@
+using System.CommandLine.Rendering;
+
+namespace Belvara.Cli.Api;
+
+public interface IVerboseTerminal : IVerboseConsole, ITerminal
+{
+}

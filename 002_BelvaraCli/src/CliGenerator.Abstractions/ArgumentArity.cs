@@ -1,0 +1,10 @@
+namespace Belvara.CliGenerator.Abstractions;
+
+public enum ArgumentArity
+{
+    Zero,
+    ZeroOrOne,
+    ExactlyOne,
+    ZeroOrMore,
+    OneOrMore
+}

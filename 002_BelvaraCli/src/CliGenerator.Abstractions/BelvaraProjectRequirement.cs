@@ -1,0 +1,8 @@
+namespace Belvara.CliGenerator.Abstractions;
+
+public enum BelvaraProjectRequirement
+{
+    None,
+    Optional,
+    Required
+}

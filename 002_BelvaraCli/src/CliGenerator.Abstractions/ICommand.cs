@@ -1,0 +1,6 @@
+namespace Belvara.CliGenerator.Abstractions;
+
+public interface ICommand
+{
+    Task Invoke();
+}

@@ -1,0 +1,9 @@
+using Belvara.Data;
+
+namespace Belvara.Core.Auth
+{
+    public partial class AuthStateCachePurger
+    {
+        private readonly AuthStateStorage _authStateStorage;
+    }
+}

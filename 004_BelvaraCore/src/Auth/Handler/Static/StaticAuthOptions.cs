@@ -1,0 +1,7 @@
+namespace Belvara.Core.Auth.Handler.Static
+{
+    public record StaticAuthOptions
+    {
+        public string Value { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belvara.Core.Auth.Handler.System
+{
+    public partial class SystemCredentialsHandler
+    {
+        public const string ProviderName = "system";
+    }
+}

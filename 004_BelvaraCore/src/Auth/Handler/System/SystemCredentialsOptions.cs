@@ -1,0 +1,7 @@
+namespace Belvara.Core.Auth.Handler.System
+{
+    /// <summary>
+    /// System credentials take no settings.
+    /// </summary>
+    public record SystemCredentialsOptions;
+}

@@ -1,0 +1,5 @@
+namespace Belvara.Core.Crypto;
+
+public class RS256Signer
+{
+}

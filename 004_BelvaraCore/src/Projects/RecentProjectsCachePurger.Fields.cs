@@ -1,0 +1,9 @@
+using Belvara.Data;
+
+namespace Belvara.Core.Projects
+{
+    public partial class RecentProjectsCachePurger
+    {
+        private readonly RecentProjectsStorage _recentProjectsStorage;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belvara.Core.Scripting
+{
+    public partial class CoreScriptApiProvider
+    {
+        private readonly IServiceProvider _serviceProvider;
+    }
+}

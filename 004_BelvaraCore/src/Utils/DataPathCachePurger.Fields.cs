@@ -1,0 +1,10 @@
+using Belvara.Data.Api.FileSystem;
+
+namespace Belvara.Core.Utils
+{
+    public partial class DataPathCachePurger
+    {
+        private readonly IFileService _fileService;
+        private readonly IPathProvider _pathProvider;
+    }
+}

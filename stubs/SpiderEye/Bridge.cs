@@ -1,0 +1,116 @@
+// Stand-in for SpiderEye's bridge types and its service registrations (see Application.cs).
+
+using System.Reflection;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using SpiderEye;
+using SpiderEye.Bridge.ClientServicesSupport;
+using SpiderEye.Bridge.Models;
+
+namespace SpiderEye.Native
+{
+    public static class SpiderEyeInitializer
+    {
+        public static void Init()
+        {
+        }
+    }
+}
+
+namespace SpiderEye.Bridge
+{
+    public interface IWebviewBridge
+    {
+        event EventHandler<string> MissingClientImplementationDetected;
+    }
+
+    public class ErrorMapper
+    {
+        public virtual ApiResultModel MapErrorToApiResult(Exception exception) => new()
+        {
+            Success = false,
+            Error = exception.Message,
+            ErrorTypeName = exception.GetType().Name,
+            ErrorTypeFullName = exception.GetType().FullName,
+            ErrorDetail = exception.StackTrace,
+        };
+    }
+
+    public class ClientServiceProxy : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            var name = method!.GetCustomAttribute<BridgeClientMethodAttribute>()?.Name ?? method.Name;
+            Application.Write(new JObject
+            {
+                ["event"] = method.DeclaringType!.Name + "." + name,
+                ["value"] = Application.ToToken(args is { Length: > 0 } ? args[0] : null),
+            });
+            return method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
+        }
+    }
+}
+
+namespace SpiderEye.Bridge.Models
+{
+    public class ApiResultModel
+    {
+        public object? Value { get; set; }
+
+        public bool Success { get; set; }
+
+        public string? Error { get; set; }
+
+        public string? ErrorTypeName { get; set; }
+
+        public string? ErrorTypeFullName { get; set; }
+
+        public string? ErrorDetail { get; set; }
+
+        public bool IsUiFriendlyError { get; set; }
+    }
+}
+
+namespace SpiderEye.Bridge.ClientServicesSupport
+{
+    public enum BridgeClientServiceCallMode
+    {
+        MainWindow,
+        SingleWindow,
+        Broadcast,
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class BridgeClientMethodAttribute(
+        BridgeClientServiceCallMode callMode = BridgeClientServiceCallMode.MainWindow,
+        string? name = null) : Attribute
+    {
+        public BridgeClientServiceCallMode CallMode { get; } = callMode;
+
+        public string? Name { get; } = name;
+    }
+}
+
+namespace Microsoft.Extensions.DependencyInjection
+{
+    public static class SpiderEyeServiceCollectionExtensions
+    {
+        public static IServiceCollection AddSpidereyeBridgeScoped<T>(this IServiceCollection services)
+            where T : class
+        {
+            return services.AddScoped<T>().AddSingleton(new BridgeHandler(typeof(T)));
+        }
+
+        public static IServiceCollection AddSpidereyeBridgeSingleton<T>(this IServiceCollection services)
+            where T : class
+        {
+            return services.AddSingleton<T>().AddSingleton(new BridgeHandler(typeof(T)));
+        }
+
+        public static IServiceCollection AddSpidereyeBridgeClientService<T>(this IServiceCollection services)
+            where T : class
+        {
+            return services.AddSingleton(_ => DispatchProxy.Create<T, SpiderEye.Bridge.ClientServiceProxy>());
+        }
+    }
+}

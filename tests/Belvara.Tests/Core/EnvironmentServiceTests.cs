@@ -1,0 +1,37 @@
+using System.Text.Json;
+using Belvara.Core.Environments;
+using Belvara.Core.Exceptions;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using Environment = Belvara.Data.Models.Environment;
+
+namespace Belvara.Tests.Core;
+
+public class EnvironmentServiceTests
+{
+    [Fact]
+    public async Task AddTwo_SetOneActive_ListsThemSortedAndUnknownNameThrows()
+    {
+        using var host = new CoreTestHost();
+        await using var scope = await host.OpenNewProject();
+        var service = scope.ServiceProvider.GetRequiredService<EnvironmentService>();
+
+        await service.AddEnvironment(NewEnvironment("prod"));
+        await service.AddEnvironment(NewEnvironment("dev"));
+        Assert.Equal("prod", service.GetActiveEnvironment()?.Name);
+
+        await service.SetActiveEnvironment("DEV");
+
+        Assert.Equal(["dev", "prod"], service.GetEnvironments().Select(x => x.Name));
+        Assert.Equal("dev", service.GetActiveEnvironment()?.Name);
+        Assert.True(File.Exists(Path.Join(host.Root, "project", "dev.krenv")));
+        await Assert.ThrowsAsync<EnvironmentNotFoundException>(() => service.SetActiveEnvironment("staging"));
+    }
+
+    internal static Environment NewEnvironment(string name, string globalContent = "{}") => new()
+    {
+        Name = name,
+        GlobalContent = JsonDocument.Parse(globalContent).RootElement,
+        UserContent = JsonDocument.Parse("{}").RootElement,
+    };
+}
