@@ -37,7 +37,7 @@ public class UiBrowser : IBrowser
             {
                 // Any navigation under the end URL ends the flow; other pages of the sign-in flow
                 // load normally.
-                if (!args.Url.IsBaseOf(endUrl)) return;
+                if (!endUrl.IsBaseOf(args.Url)) return;
 
                 completed = true;
                 // Cancelling stops the window from loading the callback URL, whose full text is

@@ -86,15 +86,7 @@ public static class Application
             using var scope = services!.CreateScope();
             var parameters = method.GetParameters()
                 .Select(p => call["parameter"]?.ToObject(p.ParameterType, Serializer)).ToArray();
-            object? value;
-            try
-            {
-                value = method.Invoke(scope.ServiceProvider.GetRequiredService(type!), parameters);
-            }
-            catch (TargetInvocationException ex) when (ex.InnerException is not null)
-            {
-                throw ex.InnerException;
-            }
+            var value = method.Invoke(scope.ServiceProvider.GetRequiredService(type!), BindingFlags.DoNotWrapExceptions, null, parameters, null);
 
             if (value is Task task)
             {

@@ -16,6 +16,7 @@ using Belvara.UI.Api;
 using Belvara.UI.Api.UiServices;
 using Belvara.UI.Certificates;
 using Belvara.UI.Utils;
+using Belvara.UI.Utils.E2ETest;
 using Belvara.UI.StatusBar;
 using Belvara.UI.ClientServices;
 using Belvara.UI.Auth;
@@ -174,6 +175,7 @@ public class AppUiServices : IDisposable
         serviceCollection.AddUiClientService<IErrorClientService>();
         serviceCollection.AddUiClientService<IUserMessageNotifierClientService>();
         serviceCollection.AddUiClientService<ITourClientService>();
+        E2ETestUtil.Setup(serviceCollection);
 
         // Default options: scope validation is off, so resolving scoped services from the root
         // provider is not rejected here.
