@@ -2,8 +2,6 @@ namespace Belvara.CliGenerator.Abstractions;
 
 public enum ArgumentArity
 {
-    Zero,
-    ZeroOrOne,
     ExactlyOne,
     ZeroOrMore,
     OneOrMore
