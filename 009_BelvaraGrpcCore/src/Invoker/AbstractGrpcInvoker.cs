@@ -137,6 +137,9 @@ public abstract class AbstractGrpcInvoker : global::Grpc.Core.ClientBase, IInvok
             // written.
             var size = message.CalculateSize();
             await SendRequest(message);
+
+            // reset state on OS thread (reset during async HTTP code)
+            _tracer.EnsureCorrectActivityIdOnCurrentThread();
             GrpcTracing.Log.MessageSent(size);
             return true;
         }
@@ -163,6 +166,7 @@ public abstract class AbstractGrpcInvoker : global::Grpc.Core.ClientBase, IInvok
         try
         {
             await CompleteCall();
+            _tracer.EnsureCorrectActivityIdOnCurrentThread();
             GrpcTracing.Log.BelvaraCallStop();
         }
         catch (global::Grpc.Core.RpcException ex)
@@ -265,6 +269,7 @@ public abstract class AbstractGrpcInvoker : global::Grpc.Core.ClientBase, IInvok
         }
 
         var size = response.CalculateSize();
+        _tracer.EnsureCorrectActivityIdOnCurrentThread();
         GrpcTracing.Log.MessageReceived(size);
 
         var startTimestamp = _tracer.GetCallStartTime();

@@ -162,6 +162,9 @@ public sealed class CliTests : IAsyncLifetime
         Assert.Contains("rest/hello.krop: OK", output);
         Assert.Contains("grpc/belvara/test/TestService/Unary.krop: OK", output);
         Assert.Contains("\"message\": \"hello cli", output);
+        // -v traces both calls whole, from their start to their stop.
+        Assert.Equal(2, Regex.Count(output, @"\] BelvaraCallStart"));
+        Assert.Equal(2, Regex.Count(output, @"\] BelvaraCallStop"));
     }
 
     private async Task<(int Code, string Out, string Error)> Run(params string[] args)
