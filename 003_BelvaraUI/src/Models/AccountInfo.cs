@@ -37,8 +37,5 @@ public class AccountInfo
   
   public string? FormattedGraceBillingPeriodExpiry => this.GraceBillingPeriodExpiry?.ToShortDateString();
 
-  /// <summary>
-  /// Null-forgiving default, so every creator must supply an activation state.
-  /// </summary>
   public AccountProductActivationState ActivationState { get; internal init; }
 }
