@@ -7,7 +7,6 @@ using Belvara.Data.Api.Models;
 using Belvara.Data.Api.StorageHooks;
 using Belvara.Data.Models;
 using Belvara.Infra.Adapters;
-using Belvara.Infra.Handlers;
 using Belvara.Common.Extensions;
 using Microsoft.EntityFrameworkCore.Storage;
 

@@ -1,6 +1,6 @@
 // Stand-in for the mixpanel-csharp package (namespace Mixpanel), which the registry does not
 // serve. It has only the members Belvara's TelemetryService calls: messages are built as the
-// package builds them, and Send keeps them to itself and sends nothing.
+// package builds them, and Send drops them: it keeps and sends nothing.
 
 namespace Mixpanel;
 

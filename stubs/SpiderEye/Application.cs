@@ -142,19 +142,9 @@ public class EmbeddedContentProvider : IContentProvider
     }
 }
 
-public enum DialogResult
-{
-    None,
-    Ok,
-}
-
 public static class MessageBox
 {
-    public static Task<DialogResult> Show(string message)
-    {
-        Console.Error.WriteLine(message);
-        return Task.FromResult(DialogResult.Ok);
-    }
+    public static void Show(string message) => Console.Error.WriteLine(message);
 }
 
 internal sealed record BridgeHandler(Type Type);

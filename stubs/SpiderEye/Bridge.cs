@@ -31,7 +31,6 @@ namespace SpiderEye.Bridge
             Success = false,
             Error = exception.Message,
             ErrorTypeName = exception.GetType().Name,
-            ErrorTypeFullName = exception.GetType().FullName,
             ErrorDetail = exception.StackTrace,
         };
     }
@@ -63,8 +62,6 @@ namespace SpiderEye.Bridge.Models
 
         public string? ErrorTypeName { get; set; }
 
-        public string? ErrorTypeFullName { get; set; }
-
         public string? ErrorDetail { get; set; }
 
         public bool IsUiFriendlyError { get; set; }
@@ -75,18 +72,12 @@ namespace SpiderEye.Bridge.ClientServicesSupport
 {
     public enum BridgeClientServiceCallMode
     {
-        MainWindow,
-        SingleWindow,
         Broadcast,
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class BridgeClientMethodAttribute(
-        BridgeClientServiceCallMode callMode = BridgeClientServiceCallMode.MainWindow,
-        string? name = null) : Attribute
+    public sealed class BridgeClientMethodAttribute(BridgeClientServiceCallMode callMode, string? name) : Attribute
     {
-        public BridgeClientServiceCallMode CallMode { get; } = callMode;
-
         public string? Name { get; } = name;
     }
 }

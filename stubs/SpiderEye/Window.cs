@@ -211,7 +211,6 @@ public static class MacOsMenuExtensions
 [Flags]
 public enum ModifierKey
 {
-    None = 0,
     Primary = 1,
     Shift = 2,
 }

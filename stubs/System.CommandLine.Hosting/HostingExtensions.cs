@@ -4,7 +4,6 @@ using System.CommandLine.Builder;
 using System.CommandLine.Invocation;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using Microsoft.Extensions.Logging.Console;
 
 namespace System.CommandLine.Hosting;
 
@@ -24,12 +23,6 @@ public static class HostingExtensions
                     sp.GetRequiredService<IHostApplicationLifetime>(), invocation.GetCancellationToken()));
             });
             configureHost?.Invoke(hostBuilder);
-            // Command output goes to the console; log lines must not be mixed into it.
-            hostBuilder.ConfigureServices(services =>
-            {
-                foreach (var descriptor in services.Where(d => d.ImplementationType == typeof(ConsoleLoggerProvider)).ToList())
-                    services.Remove(descriptor);
-            });
 
             using var host = hostBuilder.Build();
             invocation.BindingContext.AddService(typeof(IHost), _ => host);

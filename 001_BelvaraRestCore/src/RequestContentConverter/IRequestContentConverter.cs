@@ -2,13 +2,14 @@ using Belvara.Core.Curl;
 using Belvara.Data.Api.Models;
 using Belvara.Rest.Data.Models;
 
-namespace Belvara.Rest.Core.RequestContentConverter;
-
-public interface IRequestContentConverter
+namespace Belvara.Rest.Core.RequestContentConverter
 {
-    RestRequestContentType RequestContentType { get; }
+    public interface IRequestContentConverter
+    {
+        RestRequestContentType RequestContentType { get; }
 
-    object ParseCurl(CurlCliOptions command);
+        object ParseCurl(CurlCliOptions command);
 
-    Task<HttpContent> Convert(IOperationWithDetail<RestOperationDetail, RestRequest> operation, RestRequest request);
+        Task<HttpContent> Convert(IOperationWithDetail<RestOperationDetail, RestRequest> operation, RestRequest request);
+    }
 }

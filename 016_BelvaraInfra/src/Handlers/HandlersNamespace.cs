@@ -1,3 +1,0 @@
-namespace Belvara.Infra.Handlers;
-
-internal static class HandlersNamespace;
