@@ -39,6 +39,7 @@ public abstract class AbstractGrpcInvoker : global::Grpc.Core.ClientBase, IInvok
 
     private global::Grpc.Core.CallOptions? _callOptions;
     private GrpcResponseHeaders _headers;
+    private System.Threading.ExecutionContext? _callContext;
 
     /// <summary>
     /// Throws until Start has built the options, so subclasses must not touch it before StartCall.
@@ -118,6 +119,9 @@ public abstract class AbstractGrpcInvoker : global::Grpc.Core.ClientBase, IInvok
             _callOptions = _callOptionsBuilder.BuildCallOptions(_options);
             _tracer.MetaEventProcessingEnabled = true;
             GrpcTracing.Log.BelvaraCallStart(_options.Operation.Details);
+            // Requests are written in this context, so the client's events on other threads carry
+            // the call's activity id.
+            _callContext = System.Threading.ExecutionContext.Capture();
 
             StartCall();
         }
@@ -136,7 +140,10 @@ public abstract class AbstractGrpcInvoker : global::Grpc.Core.ClientBase, IInvok
             // Size is taken before sending, so the trace records the bytes of the message that was
             // written.
             var size = message.CalculateSize();
-            await SendRequest(message);
+            var sending = Task.CompletedTask;
+            System.Threading.ExecutionContext.Run(_callContext ?? throw new CallNotStartedException(),
+                _ => sending = SendRequest(message), null);
+            await sending;
 
             // reset state on OS thread (reset during async HTTP code)
             _tracer.EnsureCorrectActivityIdOnCurrentThread();

@@ -167,6 +167,30 @@ public sealed class CliTests : IAsyncLifetime
         Assert.Equal(2, Regex.Count(output, @"\] BelvaraCallStop"));
     }
 
+    [Fact]
+    public async Task OperationInvoke_TracesEachMessageOfEveryGrpcCallShape_AndReportsAnInvokerThatCannotStart()
+    {
+        await using var grpc = await GrpcTestServer.Start();
+        await ImportGrpcUnary(grpc.GrpcEndpoint);
+        await SetRequests(grpc.GrpcEndpoint, "ServerStream", """{"name": "a"}""");
+        await SetRequests(grpc.GrpcEndpoint, "ClientStream", """{"name": "a"}""", """{"name": "b"}""", """{"name": "c"}""");
+        await SetRequests(grpc.GrpcEndpoint, "Duplex", """{"name": "a"}""", """{"name": "b"}""");
+
+        var (code, output, error) = await Run("operation", "invoke", "-p", Project, "-v", "grpc/**");
+
+        // The imported reflection service has no endpoint: its invoker fails before it starts, and
+        // that is reported like any other failure.
+        Assert.Equal((int)ExitCodes.OperationInvocationFailed, code);
+        Assert.Contains("ServerReflectionInfo.krop: The endpoint", error);
+        Assert.Contains("1 of 5 operations failed", error);
+        Assert.Contains("\"message\": \"hello a,b,c\"", output);
+        // 1 + 1 + 3 + 2 messages are sent and 1 + 3 + 1 + 2 received, each traced within its call.
+        var calls = Regex.Matches(output, @"\] BelvaraCallStart.*?\] BelvaraCallStop", RegexOptions.Singleline);
+        Assert.Equal(4, calls.Count);
+        Assert.Equal(7, calls.Sum(c => Regex.Count(c.Value, @"\] MessageSent")));
+        Assert.Equal(7, calls.Sum(c => Regex.Count(c.Value, @"\] MessageReceived")));
+    }
+
     private async Task<(int Code, string Out, string Error)> Run(params string[] args)
     {
         // Handlers left on the static event by the providers of earlier tests would run against
@@ -211,13 +235,18 @@ public sealed class CliTests : IAsyncLifetime
             Options = { Endpoint = endpoint },
         });
         await importer.RunImporter(stream.Id, false);
+        await SetRequests(endpoint, "Unary", """{"name": "cli"}""");
+    }
 
-        var directory = Path.Join(_host.Root, "project", "grpc", "belvara", "test", "TestService");
+    private async Task SetRequests(string endpoint, string method, params string[] requests)
+    {
         var operations = Get<OperationService>();
-        var unary = (IOperationWithDetail<GrpcOperationDetail, GrpcRequest>)await operations.LoadOperationWithDetails(Path.Join(directory, "Unary.krop"));
-        unary.Details.Endpoint = endpoint;
-        await operations.StoreOperation(unary);
-        await File.WriteAllTextAsync(Path.Join(directory, "Unary-request.json"), """{"name": "cli"}""");
+        var path = Path.Join(_host.Root, "project", "grpc", "belvara", "test", "TestService", method + ".krop");
+        var operation = (IOperationWithDetail<GrpcOperationDetail, GrpcRequest>)await operations.LoadOperationWithDetails(path);
+        operation.Details.Endpoint = endpoint;
+        operation.Requests.Clear();
+        operation.Requests.AddRange(requests.Select(r => new GrpcRequest { JsonContent = r }));
+        await operations.StoreOperation(operation);
     }
 
     /// <summary>
