@@ -69,7 +69,7 @@ public static class Application
         }
     }
 
-    private static void Call(IServiceProvider? services, string line)
+    private static void Call(IServiceProvider services, string line)
     {
         JToken? id = null;
         try
@@ -78,12 +78,12 @@ public static class Application
             id = call["id"];
             var name = (string?)call["call"] ?? "";
             var dot = name.IndexOf('.');
-            var type = services?.GetServices<BridgeHandler>().FirstOrDefault(h => h.Type.Name == name[..Math.Max(dot, 0)])?.Type;
+            var type = services.GetServices<BridgeHandler>().FirstOrDefault(h => h.Type.Name == name[..Math.Max(dot, 0)])?.Type;
             var method = type?.GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => CamelCase(m.Name) == name[(dot + 1)..])
                 ?? throw new MissingMethodException("No bridge handler for " + name);
 
-            using var scope = services!.CreateScope();
+            using var scope = services.CreateScope();
             var parameters = method.GetParameters()
                 .Select(p => call["parameter"]?.ToObject(p.ParameterType, Serializer)).ToArray();
             var value = method.Invoke(scope.ServiceProvider.GetRequiredService(type!), BindingFlags.DoNotWrapExceptions, null, parameters, null);

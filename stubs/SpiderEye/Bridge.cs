@@ -4,7 +4,6 @@ using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SpiderEye;
-using SpiderEye.Bridge.ClientServicesSupport;
 using SpiderEye.Bridge.Models;
 
 namespace SpiderEye.Native
@@ -39,10 +38,9 @@ namespace SpiderEye.Bridge
     {
         protected override object? Invoke(MethodInfo? method, object?[]? args)
         {
-            var name = method!.GetCustomAttribute<BridgeClientMethodAttribute>()?.Name ?? method.Name;
             Application.Write(new JObject
             {
-                ["event"] = method.DeclaringType!.Name + "." + name,
+                ["event"] = method!.DeclaringType!.Name + "." + method.Name,
                 ["value"] = Application.ToToken(args is { Length: > 0 } ? args[0] : null),
             });
             return method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
@@ -76,9 +74,11 @@ namespace SpiderEye.Bridge.ClientServicesSupport
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class BridgeClientMethodAttribute(BridgeClientServiceCallMode callMode, string? name) : Attribute
+    public sealed class BridgeClientMethodAttribute : Attribute
     {
-        public string? Name { get; } = name;
+        public BridgeClientMethodAttribute(BridgeClientServiceCallMode callMode, string? name)
+        {
+        }
     }
 }
 

@@ -13,7 +13,7 @@ public delegate void CancelableEventHandler(object sender, CancelableEventArgs e
 
 public delegate void NavigatingEventHandler(object sender, NavigatingEventArgs e);
 
-public sealed class Window(IServiceProvider? serviceProvider = null) : IDisposable
+public sealed class Window(IServiceProvider serviceProvider) : IDisposable
 {
     private (string Name, WindowInformation Information)? _position;
 
@@ -35,7 +35,7 @@ public sealed class Window(IServiceProvider? serviceProvider = null) : IDisposab
 
     public IWebviewBridge Bridge { get; } = new WebviewBridge();
 
-    internal IServiceProvider? ServiceProvider => serviceProvider;
+    internal IServiceProvider ServiceProvider => serviceProvider;
 
     public event CancelableEventHandler? Closing;
 
@@ -135,16 +135,15 @@ public interface IWindowStorage
 
 public sealed class AppIcon
 {
-    private AppIcon(string[] resourceNames) => ResourceNames = resourceNames;
-
-    public string[] ResourceNames { get; }
+    private AppIcon()
+    {
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static AppIcon FromResource(string name, string ns)
-    {
-        var names = Assembly.GetCallingAssembly().GetManifestResourceNames().Where(n => n.StartsWith(ns + name)).ToArray();
-        return names.Length > 0 ? new AppIcon(names) : throw new FileNotFoundException("No icon resource " + ns + name);
-    }
+    public static AppIcon FromResource(string name, string ns) =>
+        Assembly.GetCallingAssembly().GetManifestResourceNames().Any(n => n.StartsWith(ns + name))
+            ? new AppIcon()
+            : throw new FileNotFoundException("No icon resource " + ns + name);
 }
 
 public sealed class Menu
@@ -154,20 +153,11 @@ public sealed class Menu
 
 public class MenuItemCollection
 {
-    private readonly List<LabelMenuItem> _items = [];
-
-    public LabelMenuItem AddLabelItem(string label)
-    {
-        var item = new LabelMenuItem(label);
-        _items.Add(item);
-        return item;
-    }
+    public LabelMenuItem AddLabelItem(string label) => new();
 }
 
-public class LabelMenuItem(string label)
+public class LabelMenuItem
 {
-    public string Label { get; } = label;
-
     public MenuItemCollection MenuItems { get; } = new();
 
     public event EventHandler Click { add { } remove { } }

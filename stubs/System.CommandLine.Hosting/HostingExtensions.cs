@@ -19,8 +19,7 @@ public static class HostingExtensions
             {
                 services.AddSingleton(invocation);
                 services.AddSingleton(invocation.Console);
-                services.AddSingleton<IHostLifetime>(sp => new InvocationLifetime(
-                    sp.GetRequiredService<IHostApplicationLifetime>(), invocation.GetCancellationToken()));
+                services.AddSingleton<IHostLifetime, InvocationLifetime>();
             });
             configureHost?.Invoke(hostBuilder);
 
@@ -32,19 +31,14 @@ public static class HostingExtensions
             await host.StopAsync();
         }, MiddlewareOrder.Default);
 
-    private sealed class InvocationLifetime(IHostApplicationLifetime applicationLifetime, CancellationToken invocationToken)
-        : IHostLifetime, IDisposable
+    /// <summary>
+    /// Takes the place of the console lifetime: the invocation starts and stops the host, and
+    /// System.CommandLine, not the host, handles Ctrl+C.
+    /// </summary>
+    private sealed class InvocationLifetime : IHostLifetime
     {
-        private CancellationTokenRegistration _registration;
-
-        public Task WaitForStartAsync(CancellationToken cancellationToken)
-        {
-            _registration = invocationToken.Register(applicationLifetime.StopApplication);
-            return Task.CompletedTask;
-        }
+        public Task WaitForStartAsync(CancellationToken cancellationToken) => Task.CompletedTask;
 
         public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
-
-        public void Dispose() => _registration.Dispose();
     }
 }

@@ -64,7 +64,7 @@ public abstract class CliInvoker<TOptions>
 		// first Done event. TrySetResult ignores any later state changes.
 		var operationInvocationCompleted = new TaskCompletionSource();
 
-		// The handlers are attached before Initialize so that no message or state change from the
+		// The handlers are attached before Run so that no message or state change from the
 		// run is missed.
 		await using var scope = this._invokerScopeFactory.CreateOperationInvokerScope(operationPath, disableScripts, cancellationToken);
 		scope.ReceivedMessage += (_, e) => this._cliOperationObserverBag.Consume(e.Message);

@@ -12,9 +12,9 @@ public static class DescriptorExtensions
     /// The leading comment, or else the trailing one, without surrounding whitespace; null when
     /// there is none.
     /// </summary>
-    public static string? GetComment(this IDescriptor descriptor)
+    public static string? GetComment(this DescriptorBase descriptor)
     {
-        var declaration = (descriptor as DescriptorBase)?.Declaration;
+        var declaration = descriptor.Declaration;
         var comment = string.IsNullOrWhiteSpace(declaration?.LeadingComments)
             ? declaration?.TrailingComments
             : declaration.LeadingComments;

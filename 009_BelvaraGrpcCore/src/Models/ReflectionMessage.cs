@@ -193,7 +193,7 @@ public sealed class ReflectionMessage : IMessage<ReflectionMessage>
     /// </summary>
     private IEnumerable<(FieldDescriptor Field, dynamic Values)> GetWrittenFields() =>
         Descriptor.Fields.InFieldNumberOrder()
-            .Where(f => f.IsRepeated ? _values.ContainsKey(f.FieldNumber) : HasFieldValue(f))
+            .Where(HasFieldValue)
             .Select(f => (f, f.IsRepeated ? _values[f.FieldNumber]! : ToSingleItemList(f, _values[f.FieldNumber]!)));
 
     private static IList ToSingleItemList(FieldDescriptor field, object value)

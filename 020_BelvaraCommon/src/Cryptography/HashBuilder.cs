@@ -21,22 +21,16 @@ public class HashBuilder : IDisposable
         _hash.AppendData(bytes);
     }
 
-    public void Append(Guid value)
-    {
-        _hash.AppendData([1]);
-        _hash.AppendData(value.ToByteArray());
-    }
-
     public void Append(Guid? value)
     {
-        if (value.HasValue)
-        {
-            Append(value.Value);
-        }
-        else
+        if (value == null)
         {
             _hash.AppendData([0]);
+            return;
         }
+
+        _hash.AppendData([1]);
+        _hash.AppendData(value.Value.ToByteArray());
     }
 
     public byte[] BuildBytesAndReset() => _hash.GetHashAndReset();

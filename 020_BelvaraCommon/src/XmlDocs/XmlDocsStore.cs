@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using System.Reflection;
-using System.Text.Json;
 
 namespace Belvara.Common.XmlDocs;
 
@@ -8,20 +7,21 @@ public static class XmlDocsStore
 {
     private static readonly ConcurrentDictionary<string, string> Types = new();
     private static readonly ConcurrentDictionary<string, string> Properties = new();
-    private static readonly ConcurrentDictionary<XmlDocsMethodDescriptor, MethodXmlDocs> Methods = new();
+    private static readonly ConcurrentDictionary<string, MethodXmlDocs> Methods = new();
 
     public static void AddType(string typeFullName, string summary) => Types[typeFullName] = summary;
 
     public static void AddProperty(string propertyFullName, string summary) => Properties[propertyFullName] = summary;
 
-    public static void AddMethod(XmlDocsMethodDescriptor descriptor, MethodXmlDocs docs) => Methods[descriptor] = docs;
+    public static void AddMethod(XmlDocsMethodDescriptor descriptor, MethodXmlDocs docs)
+        => Methods[MethodKey(descriptor.Type, descriptor.Method, descriptor.ParamTypes ?? [])] = docs;
 
     public static string? GetXmlDocSummary(MemberInfo member)
     {
         return member switch
         {
             Type type => Types.GetValueOrDefault(TypeKey(type)),
-            PropertyInfo property => FindByMemberName(property, name => Properties.GetValueOrDefault(TypeKey(property.DeclaringType!) + "." + name)),
+            PropertyInfo property => Properties.GetValueOrDefault(TypeKey(property.DeclaringType!) + "." + property.Name),
             MethodInfo method => GetMethodDocs(method)?.Summary,
             _ => null,
         };
@@ -40,31 +40,16 @@ public static class XmlDocsStore
     }
 
     private static MethodXmlDocs? GetMethodDocs(MethodInfo method)
-    {
-        var typeKey = TypeKey(method.DeclaringType!);
-        var paramTypes = method.GetParameters().Select(p => ParameterTypeKey(p.ParameterType)).ToArray();
-        return FindByMemberName(method, name => Methods.GetValueOrDefault(new XmlDocsMethodDescriptor(typeKey, name, paramTypes)));
-    }
+        => Methods.GetValueOrDefault(MethodKey(TypeKey(method.DeclaringType!), method.Name, method.GetParameters().Select(p => ParameterTypeKey(p.ParameterType))));
 
-    // Script-visible members are registered under their lower camel case name.
-    private static T? FindByMemberName<T>(MemberInfo member, Func<string, T?> lookup)
-        => lookup(member.Name) ?? lookup(JsonNamingPolicy.CamelCase.ConvertName(member.Name));
+    private static string MethodKey(string type, string method, IEnumerable<string> paramTypes)
+        => type + "." + method + "(" + string.Join("|", paramTypes) + ")";
 
     private static string TypeKey(Type type)
         => (type.IsGenericType ? type.GetGenericTypeDefinition() : type).FullName!.Replace('+', '.');
 
     private static string ParameterTypeKey(Type type)
     {
-        if (type.IsByRef)
-        {
-            return ParameterTypeKey(type.GetElementType()!) + "@";
-        }
-
-        if (type.IsArray)
-        {
-            return ParameterTypeKey(type.GetElementType()!) + "[]";
-        }
-
         if (!type.IsGenericType || type.IsGenericTypeDefinition)
         {
             return (type.FullName ?? type.Name).Replace('+', '.');

@@ -1,10 +1,8 @@
 using System.CommandLine;
 using System.CommandLine.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Belvara.Cli;
@@ -16,7 +14,6 @@ using Belvara.Core.Operations;
 using Belvara.Core.TextImporter;
 using Belvara.Data.Api.FileSystem;
 using Belvara.Data.Api.Models;
-using Belvara.Data.FileSystem;
 using Belvara.Data.Models;
 using Belvara.Grpc.Core;
 using Belvara.Grpc.Data.Models;
@@ -26,7 +23,6 @@ using Belvara.Tests.Core;
 using Belvara.Tests.Grpc;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
-using Environment = Belvara.Data.Models.Environment;
 
 namespace Belvara.Tests.Cli;
 
@@ -209,12 +205,8 @@ public sealed class CliTests : IAsyncLifetime
 
     private T Get<T>() where T : notnull => _scope.ServiceProvider.GetRequiredService<T>();
 
-    private Task AddEnvironment(string name) => Get<EnvironmentService>().AddEnvironment(new Environment
-    {
-        Name = name,
-        GlobalContent = JsonDocument.Parse($$"""{"who":"{{name}}"}""").RootElement,
-        UserContent = JsonDocument.Parse("{}").RootElement,
-    });
+    private Task AddEnvironment(string name)
+        => Get<EnvironmentService>().AddEnvironment(EnvironmentServiceTests.NewEnvironment(name, $$"""{"who":"{{name}}"}"""));
 
     private Task ImportCurl(string name, string command)
         => Get<TextImporterService>().Import("CurlRest", command, Path.Join(_host.Root, "project", "rest", name + ".krop"));
@@ -254,12 +246,7 @@ public sealed class CliTests : IAsyncLifetime
     /// </summary>
     private void StartRestServer()
     {
-        using (var socket = new TcpListener(IPAddress.Loopback, 0))
-        {
-            socket.Start();
-            _baseUrl = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
-        }
-
+        _baseUrl = $"http://127.0.0.1:{Loopback.FreePort()}";
         _listener.Prefixes.Add(_baseUrl + "/");
         _listener.Start();
         _ = Task.Run(async () =>
@@ -283,12 +270,5 @@ public sealed class CliTests : IAsyncLifetime
             base.ConfigureServices(services, args);
             services.AddSingleton<IPathProvider>(new TempPathProvider(root));
         }
-    }
-
-    private sealed class TempPathProvider(string root) : PathProvider
-    {
-        protected override string ApplicationData => Path.Join(root, "config");
-        protected override string LocalApplicationData => Path.Join(root, "data");
-        protected override string UserHome => root;
     }
 }

@@ -1,7 +1,5 @@
-using Belvara.Core;
 using Belvara.Core.Api.Subscription;
 using Belvara.Core.AppInfos;
-using Belvara.Core.Models;
 using Belvara.Data;
 using Belvara.Data.Api.FileSystem;
 using Belvara.Data.Api.Models;
@@ -51,7 +49,6 @@ public class AppStartTests
 
     private static async Task Initialize(CoreTestHost host)
     {
-        await using var scope = host.Services.CreateAsyncScope();
-        await scope.ServiceProvider.GetRequiredService<AppInitializer>().Initialize(AppKind.Cli);
+        await using var scope = await host.StartApp();
     }
 }

@@ -30,12 +30,21 @@ public sealed class CoreTestHost : IDisposable
     public ServiceProvider Services { get; }
 
     /// <summary>
+    /// Starts the app in a scope the caller disposes.
+    /// </summary>
+    public async Task<AsyncServiceScope> StartApp()
+    {
+        var scope = Services.CreateAsyncScope();
+        await scope.ServiceProvider.GetRequiredService<AppInitializer>().Initialize(AppKind.Cli);
+        return scope;
+    }
+
+    /// <summary>
     /// Starts the app and opens a new project in a scope the caller disposes.
     /// </summary>
     public async Task<AsyncServiceScope> OpenNewProject()
     {
-        var scope = Services.CreateAsyncScope();
-        await scope.ServiceProvider.GetRequiredService<AppInitializer>().Initialize(AppKind.Cli);
+        var scope = await StartApp();
         var projects = scope.ServiceProvider.GetRequiredService<ProjectService>();
         await projects.LoadProject((await projects.CreateProject(Path.Join(Root, "project", "demo"))).Path);
         return scope;
@@ -47,16 +56,19 @@ public sealed class CoreTestHost : IDisposable
         Directory.Delete(Root, recursive: true);
     }
 
-    private sealed class TempPathProvider(string root) : PathProvider
-    {
-        protected override string ApplicationData => Path.Join(root, "config");
-        protected override string LocalApplicationData => Path.Join(root, "data");
-        protected override string UserHome => root;
-    }
-
     private sealed class NoBrowser : IBrowser
     {
         public Task<BrowserResult> InvokeAsync(BrowserOptions options, CancellationToken cancellationToken = default)
             => Task.FromResult(new BrowserResult { ResultType = BrowserResultType.UnknownError });
     }
+}
+
+/// <summary>
+/// Configuration, data and home directories below a test's temporary folder.
+/// </summary>
+internal sealed class TempPathProvider(string root) : PathProvider
+{
+    protected override string ApplicationData => Path.Join(root, "config");
+    protected override string LocalApplicationData => Path.Join(root, "data");
+    protected override string UserHome => root;
 }

@@ -1,6 +1,4 @@
-using Belvara.Core;
 using Belvara.Core.Exceptions;
-using Belvara.Core.Models;
 using Belvara.Core.Projects;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -13,7 +11,7 @@ public class ProjectServiceTests
     public async Task CreatedProject_LoadsAsActiveAndIsRecent()
     {
         using var host = new CoreTestHost();
-        await using var scope = await StartApp(host);
+        await using var scope = await host.StartApp();
         var service = scope.ServiceProvider.GetRequiredService<ProjectService>();
 
         var created = await service.CreateProject(Path.Join(host.Root, "demo"));
@@ -29,17 +27,10 @@ public class ProjectServiceTests
     public async Task LoadingMissingPath_RaisesProjectNotFound()
     {
         using var host = new CoreTestHost();
-        await using var scope = await StartApp(host);
+        await using var scope = await host.StartApp();
         var service = scope.ServiceProvider.GetRequiredService<ProjectService>();
 
         var missing = Path.Join(host.Root, "missing", "nothing.krproj");
         await Assert.ThrowsAsync<ProjectNotFoundException>(() => service.LoadProject(missing));
-    }
-
-    private static async Task<AsyncServiceScope> StartApp(CoreTestHost host)
-    {
-        var scope = host.Services.CreateAsyncScope();
-        await scope.ServiceProvider.GetRequiredService<AppInitializer>().Initialize(AppKind.Cli);
-        return scope;
     }
 }

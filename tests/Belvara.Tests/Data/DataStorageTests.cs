@@ -5,9 +5,9 @@ using Belvara.Data.Api.FileSystem;
 using Belvara.Data.Api.Models;
 using Belvara.Data.Api.StorageHooks;
 using Belvara.Data.Exceptions;
-using Belvara.Data.FileSystem;
 using Belvara.Data.Models;
 using Belvara.Data.Utils;
+using Belvara.Tests.Core;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -165,13 +165,6 @@ public sealed class DataStorageTests : IDisposable
     private void InScope(Action<IServiceProvider> action) => InScope(sp => { action(sp); return 0; });
 
     private static JsonElement Json(string json) => JsonDocument.Parse(json).RootElement.Clone();
-
-    private sealed class TempPathProvider(string root) : PathProvider
-    {
-        protected override string ApplicationData => Path.Join(root, "config");
-        protected override string LocalApplicationData => Path.Join(root, "data");
-        protected override string UserHome => root;
-    }
 
     private sealed class ThrowingExceptionHandler : IExceptionHandler
     {

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using Belvara.Tests.Grpc.Proto;
 using Google.Protobuf.WellKnownTypes;
 using Google.Rpc;
@@ -33,7 +32,7 @@ public sealed class GrpcTestServer : IAsyncDisposable
 
     public static async Task<GrpcTestServer> Start()
     {
-        int grpcPort = FreePort(), webPort = FreePort();
+        int grpcPort = Loopback.FreePort(), webPort = Loopback.FreePort();
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
         builder.WebHost.ConfigureKestrel(k =>
@@ -56,13 +55,6 @@ public sealed class GrpcTestServer : IAsyncDisposable
     {
         await _app.StopAsync();
         await _app.DisposeAsync();
-    }
-
-    private static int FreePort()
-    {
-        using var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        return ((IPEndPoint)listener.LocalEndpoint).Port;
     }
 
     /// <summary>

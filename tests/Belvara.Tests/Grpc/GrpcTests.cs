@@ -1,12 +1,7 @@
-using Belvara.Core;
 using Belvara.Core.Api.Invoker;
 using Belvara.Core.Api.Operations;
-using Belvara.Core.Models;
-using Belvara.Core.Projects;
 using Belvara.Data.Api.Extensions;
-using Belvara.Data.Api.FileSystem;
 using Belvara.Data.Api.Models;
-using Belvara.Data.FileSystem;
 using Belvara.Data.Models;
 using Belvara.Grpc.Core;
 using Belvara.Grpc.Core.Importer.ProtoFile;
@@ -18,10 +13,10 @@ using Belvara.Grpc.Core.TextImporter.GrpCurl;
 using Belvara.Grpc.Core.Tracing;
 using Belvara.Grpc.Data.Models;
 using Belvara.Grpc.Data.Models.Importer;
+using Belvara.Tests.Core;
 using Belvara.Tests.Grpc.Proto;
 using Google.Protobuf;
 using Google.Protobuf.Reflection;
-using IdentityModel.OidcClient.Browser;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using GrpcOperation = Belvara.Data.Api.Models.IOperationWithDetail<Belvara.Grpc.Data.Models.GrpcOperationDetail, Belvara.Grpc.Data.Models.GrpcRequest>;
@@ -33,31 +28,23 @@ public sealed class GrpcTests : IAsyncLifetime
     private const string Service = "belvara.test.TestService";
     private const string Request = """{"name": "bob", "counts": {"a": 1}, "text": "t", "at": "2020-01-01T00:00:00Z"}""";
 
-    private readonly string _root = Directory.CreateTempSubdirectory("belvara-grpc-").FullName;
+    private readonly CoreTestHost _host = new(configure: s => s.AddBelvaraGrpcCore());
+    private AsyncServiceScope _scope;
     private GrpcTestServer _server = null!;
-    private ServiceProvider _services = null!;
     private Guid _streamId;
 
     public async Task InitializeAsync()
     {
         _server = await GrpcTestServer.Start();
-        _services = new ServiceCollection()
-            .AddBelvaraCore([])
-            .AddBelvaraGrpcCore()
-            .AddSingleton<IPathProvider>(new TempPathProvider(_root))
-            .AddSingleton<IBrowser, NoBrowser>()
-            .BuildServiceProvider();
-        await Run<AppInitializer>(x => x.Initialize(AppKind.Cli));
-        var projectPath = Path.Join(_root, "project", "project.krproj");
-        await Run<ProjectService>(async x => await x.LoadProject((await x.CreateProject(projectPath)).Path));
+        _scope = await _host.OpenNewProject();
         _streamId = (await ImportViaReflection()).Id;
     }
 
     public async Task DisposeAsync()
     {
         await _server.DisposeAsync();
-        await _services.DisposeAsync();
-        Directory.Delete(_root, true);
+        await _scope.DisposeAsync();
+        _host.Dispose();
     }
 
     [Theory]
@@ -73,7 +60,7 @@ public sealed class GrpcTests : IAsyncLifetime
             "proto" => await Import<ProtoFileImporter, ProtoFileImporterOptions>(new()
             {
                 Files = [CopyProtoFile()],
-                ImportPaths = [Path.Join(_root, "protos")],
+                ImportPaths = [Path.Join(_host.Root, "protos")],
             }),
             _ => await Import<ProtoFileDescriptorSetImporter, ProtoFileDescriptorSetImporterOptions>(new()
             {
@@ -161,7 +148,7 @@ public sealed class GrpcTests : IAsyncLifetime
 
     private GrpcOperation NewOperation(string method, GrpcMode mode, string json)
     {
-        using var scope = _services.CreateScope();
+        using var scope = _host.Services.CreateScope();
         var operation = scope.ServiceProvider.GetRequiredService<IOperationFactory<GrpcOperationDetail, GrpcRequest>>().Create("grpc", _streamId);
         scope.ServiceProvider.GetRequiredService<GrpcOperationTemplateProvider>().ApplyTemplate(operation, $"{Service}.{method}");
         operation.Details.Endpoint = mode == GrpcMode.Grpc ? _server.GrpcEndpoint : _server.WebEndpoint;
@@ -177,7 +164,7 @@ public sealed class GrpcTests : IAsyncLifetime
 
     private async Task<List<InvokerMessage>> Invoke(GrpcOperation operation)
     {
-        using var scope = _services.CreateScope();
+        using var scope = _host.Services.CreateScope();
         var factory = scope.ServiceProvider.GetRequiredService<IOperationInvokerFactory<GrpcOperationDetail, AbstractGrpcInvoker, GrpcRequest, GrpcInvokerTracer>>();
         var tracer = new GrpcInvokerTracerFactory(TimeProvider.System).NewInvokerTracer(operation);
         var invoker = await factory.NewInvoker(operation, tracer, CancellationToken.None);
@@ -232,7 +219,7 @@ public sealed class GrpcTests : IAsyncLifetime
     /// </summary>
     private string CopyProtoFile()
     {
-        var path = Path.Join(_root, "protos", "belvara", "test_service.proto");
+        var path = Path.Join(_host.Root, "protos", "belvara", "test_service.proto");
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         File.Copy(Path.Join(AppContext.BaseDirectory, "Grpc", "test_service.proto"), path);
         return path;
@@ -242,36 +229,20 @@ public sealed class GrpcTests : IAsyncLifetime
     {
         var set = new FileDescriptorSet();
         set.File.Add(FileDescriptorProto.Parser.ParseFrom(TestServiceReflection.Descriptor.SerializedData));
-        var path = Path.Join(_root, "test_service.pb");
+        var path = Path.Join(_host.Root, "test_service.pb");
         File.WriteAllBytes(path, set.ToByteArray());
         return path;
     }
 
     private async Task Run<T>(Func<T, Task> action) where T : notnull
     {
-        using var scope = _services.CreateScope();
+        using var scope = _host.Services.CreateScope();
         await action(scope.ServiceProvider.GetRequiredService<T>());
     }
 
     private async Task<TResult> Run<T, TResult>(Func<T, Task<TResult>> action) where T : notnull
     {
-        using var scope = _services.CreateScope();
+        using var scope = _host.Services.CreateScope();
         return await action(scope.ServiceProvider.GetRequiredService<T>());
-    }
-
-    /// <summary>
-    /// Sign-in is not rebuilt here; the programs register their own browser.
-    /// </summary>
-    private sealed class NoBrowser : IBrowser
-    {
-        public Task<BrowserResult> InvokeAsync(BrowserOptions options, CancellationToken cancellationToken = default) =>
-            throw new NotSupportedException();
-    }
-
-    private sealed class TempPathProvider(string root) : PathProvider
-    {
-        protected override string ApplicationData => Path.Join(root, "config");
-        protected override string LocalApplicationData => Path.Join(root, "data");
-        protected override string UserHome => root;
     }
 }

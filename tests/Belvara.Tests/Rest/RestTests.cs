@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using Belvara.Common.Utils;
@@ -22,7 +21,6 @@ using Belvara.Rest.Data.Models.RequestContent;
 using Belvara.Tests.Core;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
-using Environment = Belvara.Data.Models.Environment;
 using RestOperation = Belvara.Data.Api.Models.IOperationWithDetail<Belvara.Rest.Data.Models.RestOperationDetail, Belvara.Rest.Data.Models.RestRequest>;
 
 namespace Belvara.Tests.Rest;
@@ -48,18 +46,14 @@ public sealed class RestTests : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        _baseUrl = $"http://127.0.0.1:{FreePort()}";
+        _baseUrl = $"http://127.0.0.1:{Loopback.FreePort()}";
         _listener.Prefixes.Add(_baseUrl + "/");
         _listener.Start();
         _ = Serve();
 
         _scope = await _host.OpenNewProject();
-        await Get<EnvironmentService>().AddEnvironment(new Environment
-        {
-            Name = "dev",
-            GlobalContent = JsonDocument.Parse($$"""{"baseUrl":"{{_baseUrl}}","token":"t-1"}""").RootElement,
-            UserContent = JsonDocument.Parse("{}").RootElement,
-        });
+        await Get<EnvironmentService>().AddEnvironment(
+            EnvironmentServiceTests.NewEnvironment("dev", $$"""{"baseUrl":"{{_baseUrl}}","token":"t-1"}"""));
     }
 
     public async Task DisposeAsync()
@@ -169,7 +163,7 @@ public sealed class RestTests : IAsyncLifetime
     [Fact]
     public async Task Invoke_ClosedPort_GivesErrorMessage()
     {
-        await CreateOperation("closed", op => op.Details.Endpoint = $"http://127.0.0.1:{FreePort()}");
+        await CreateOperation("closed", op => op.Details.Endpoint = $"http://127.0.0.1:{Loopback.FreePort()}");
 
         var messages = new List<InvokerMessage>();
         await Assert.ThrowsAsync<HttpRequestException>(() => Invoke("closed", messages));
@@ -270,12 +264,5 @@ public sealed class RestTests : IAsyncLifetime
             await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(text));
             context.Response.Close();
         }
-    }
-
-    private static int FreePort()
-    {
-        using var socket = new TcpListener(IPAddress.Loopback, 0);
-        socket.Start();
-        return ((IPEndPoint)socket.LocalEndpoint).Port;
     }
 }

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using Belvara.Common;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -88,7 +87,7 @@ public sealed class UiJobTests : IDisposable
     public void Invoker_SendsToLoopbackServer_PushesMessagesAndWritesHistory()
     {
         using var server = new HttpListener();
-        var port = FreePort();
+        var port = Loopback.FreePort();
         server.Prefixes.Add($"http://127.0.0.1:{port}/");
         server.Start();
         _ = Task.Run(async () =>
@@ -154,14 +153,5 @@ public sealed class UiJobTests : IDisposable
         _app.Start();
         _app.Call("ProjectUiService.create", Path.Join(ProjectDir, "demo"));
         _app.Call("ProjectUiService.open", new { path = Path.Join(ProjectDir, "demo.krproj"), initial = true });
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }

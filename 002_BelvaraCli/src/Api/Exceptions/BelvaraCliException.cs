@@ -6,7 +6,7 @@ namespace Belvara.Cli.Api.Exceptions;
 public class BelvaraCliException : BelvaraException
 {
     public BelvaraCliException(string message, ExitCodes exitCode, bool showCliHelp = false)
-        : base(message, "{0}", message)
+        : base(message, message)
     {
         CliExitCode = exitCode;
         ShowCliHelp = showCliHelp;
