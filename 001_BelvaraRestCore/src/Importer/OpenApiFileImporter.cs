@@ -59,14 +59,16 @@ public class OpenApiFileImporter : BaseOpenApiImporter<OpenApiFileImporterOption
     }
 
     /// <summary>
-    /// The key covers only the stream id and the path, so editing the file at the same path gives
-    /// the same key.
+    /// The key covers the stream id, the path and the file's last write time, so editing the file
+    /// at the same path gives a new key.
     /// </summary>
     protected override string ComputeCacheKey(Guid importStreamId, OpenApiFileImporterOptions options)
     {
         using var hash = new HashBuilder();
         hash.Append(importStreamId);
         hash.Append(options.Path);
+        var absPath = _projectAccessor.ActiveProject.ToAbsPath(options.Path);
+        hash.Append(FileSystem.File.GetLastWriteTimeUtc(absPath).Ticks.ToString());
         return hash.BuildAndReset();
     }
 
