@@ -20,7 +20,6 @@ internal class RestServerSentEventsProcessor : IRestResponseProcessor, IAsyncDis
 
     private ServerSentEvent _currentEvent = new(null, null, null, RestResponseContentType.Unknown, TimeSpan.Zero);
 
-    private char _previous;
     private int _labelStart;
     private int _labelEnd = -1;
     private int _processingIndex;
@@ -30,6 +29,8 @@ internal class RestServerSentEventsProcessor : IRestResponseProcessor, IAsyncDis
     /// joined back before parsing.
     /// </summary>
     private string _previousValue = string.Empty;
+
+    private readonly Decoder _decoder = Encoding.UTF8.GetDecoder();
 
     internal RestServerSentEventsProcessor(
         Action<RestStreamedEventMessage> onEvent,
@@ -45,9 +46,11 @@ internal class RestServerSentEventsProcessor : IRestResponseProcessor, IAsyncDis
 
     public async Task Append(ReadOnlyMemory<byte> data)
     {
-        // Each chunk is decoded on its own, so a multi-byte character split across chunks is not
-        // rebuilt.
-        var combined = _previousValue + Encoding.UTF8.GetString(data.Span);
+        // The decoder keeps the bytes of a multi-byte character split across chunks until the
+        // rest arrives.
+        var chars = new char[_decoder.GetCharCount(data.Span, false)];
+        var count = _decoder.GetChars(data.Span, chars, false);
+        var combined = _previousValue + new string(chars, 0, count);
 
         while (_processingIndex < combined.Length)
         {
@@ -56,9 +59,9 @@ internal class RestServerSentEventsProcessor : IRestResponseProcessor, IAsyncDis
             switch (c)
             {
                 case '\n':
-                    // A second newline ends the event, so the empty line is never parsed as a
+                    // An empty line ends the event, so the empty line is never parsed as a
                     // label.
-                    if (_previous == '\n')
+                    if (combined.AsSpan(_labelStart, _processingIndex - _labelStart).TrimEnd('\r').IsEmpty)
                     {
                         await Flush();
                         ResetLabelStartEnd();
@@ -80,7 +83,6 @@ internal class RestServerSentEventsProcessor : IRestResponseProcessor, IAsyncDis
                     break;
             }
 
-            _previous = c;
             _processingIndex++;
         }
 
@@ -101,10 +103,10 @@ internal class RestServerSentEventsProcessor : IRestResponseProcessor, IAsyncDis
 
     private void AppendLabeledValue(string data)
     {
-        // Assumes a colon was seen on this line; with no colon the label end is still -1 and the
-        // range is invalid.
-        var label = data[_labelStart.._labelEnd];
-        var value = data[(_labelEnd + 1).._processingIndex].Trim();
+        // With no colon on this line, the whole line is the label and the value is empty.
+        var lineEnd = _processingIndex > _labelStart && data[_processingIndex - 1] == '\r' ? _processingIndex - 1 : _processingIndex;
+        var label = data[_labelStart..(_labelEnd < 0 ? lineEnd : _labelEnd)];
+        var value = _labelEnd < 0 ? string.Empty : data[(_labelEnd + 1).._processingIndex].Trim();
 
         _currentEvent = label switch
         {
