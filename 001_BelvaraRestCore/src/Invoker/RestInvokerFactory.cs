@@ -110,8 +110,13 @@ public class RestInvokerFactory : IOperationInvokerFactory<RestOperationDetail, 
         // matching. For example, with id=42, "/users/{id}" becomes "/users/42". Parameters are
         // applied in list order, so a value that itself contains a placeholder can be replaced by
         // a later entry.
-        foreach (var (name, data) in pathParams)
+        foreach (var (name, data, ignored) in pathParams)
         {
+            if (ignored)
+            {
+                continue;
+            }
+
             value = value.Replace($"{PathParamPrefix}{name}{PathParamSuffix}", data, StringComparison.Ordinal);
         }
 
