@@ -153,8 +153,8 @@ namespace Belvara.Rest.Core.RequestContentConverter
 
         /// <summary>
         /// A blank content type removes the header that StringContent adds by default, so the part
-        /// is sent without one. Otherwise the value is added unvalidated, allowing non-standard
-        /// types.
+        /// is sent without one. Otherwise the value replaces the default, added unvalidated to allow
+        /// non-standard types.
         /// </summary>
         private void AddContentType(HttpContent httpContent, MultipartRequestContentEntry entry)
         {
@@ -164,6 +164,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
             }
             else
             {
+                httpContent.Headers.Remove("Content-Type");
                 httpContent.Headers.TryAddWithoutValidation("Content-Type", entry.ContentType);
             }
         }
