@@ -92,19 +92,22 @@ public class CurlRestTextImporter : ITextImporter<RestOperationDetail, RestReque
 
         NameValueCollection queryParameters = System.Web.HttpUtility.ParseQueryString(uri.Query);
         operation.Details.QueryParams = new List<RestKeyValueEntry>();
-        // ParseQueryString joins repeated keys into one comma-separated value, so "a=1&a=2" gives
-        // a single entry "1,2". Valueless keys come out with a null key and are skipped.
+        // Repeated keys keep each value as its own entry, so "a=1&a=2" gives two entries in the
+        // order given. Valueless keys come out with a null key and are skipped.
         for (var i = 0; i < queryParameters.Count; ++i)
         {
             var key = queryParameters.GetKey(i);
             if (key is null) continue;
-            var value = queryParameters.Get(i);
-            if (value is null) continue;
-            operation.Details.QueryParams.Add(new RestKeyValueEntry
+            var values = queryParameters.GetValues(i);
+            if (values is null) continue;
+            foreach (var value in values)
             {
-                Key = key,
-                Value = value,
-            });
+                operation.Details.QueryParams.Add(new RestKeyValueEntry
+                {
+                    Key = key,
+                    Value = value,
+                });
+            }
         }
     }
 }
