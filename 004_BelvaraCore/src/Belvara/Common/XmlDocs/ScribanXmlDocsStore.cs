@@ -487,14 +487,14 @@ public static class ScribanXmlDocsStore
             ["format"] = "The format string.", 
             ["culture"] = "is used", 
         }));
-        XmlDocsMethodDescriptor m52 = new XmlDocsMethodDescriptor("Scriban.Functions.ObjectFunctions", "HasKey", new[] { "System.Collections.Generic.IDictionary{System.String", "System.Object}", "System.String" });
+        XmlDocsMethodDescriptor m52 = new XmlDocsMethodDescriptor("Scriban.Functions.ObjectFunctions", "HasKey", new[] { "System.Collections.Generic.IDictionary{System.String,System.Object}", "System.String" });
         System.String docs52_returns = "**true** if the input object contains the member `key`; otherwise **false**";
         System.String docs52_summary = "Checks if the specified object as the member `key`";
         XmlDocsStore.AddMethod(m52, new MethodXmlDocs(docs52_summary, docs52_returns, new Dictionary<string, string>{
             ["value"] = "The input object.", 
             ["key"] = "The member name to check its existence.", 
         }));
-        XmlDocsMethodDescriptor m53 = new XmlDocsMethodDescriptor("Scriban.Functions.ObjectFunctions", "HasValue", new[] { "System.Collections.Generic.IDictionary{System.String", "System.Object}", "System.String" });
+        XmlDocsMethodDescriptor m53 = new XmlDocsMethodDescriptor("Scriban.Functions.ObjectFunctions", "HasValue", new[] { "System.Collections.Generic.IDictionary{System.String,System.Object}", "System.String" });
         System.String docs53_returns = "**true** if the input object contains the member `key` and has a value; otherwise **false**";
         System.String docs53_summary = "Checks if the specified object as a value for the member `key`";
         XmlDocsStore.AddMethod(m53, new MethodXmlDocs(docs53_summary, docs53_returns, new Dictionary<string, string>{
