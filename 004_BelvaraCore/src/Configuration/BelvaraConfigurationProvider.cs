@@ -82,11 +82,11 @@ public class BelvaraEnvironmentVariablesConfigurationProvider : ConfigurationPro
 
             // A key with _DOT_ is stored twice: once raw and once with the placeholder turned into
             // a dot, so dotted names can be expressed.
-            if (normalized.Contains(EnvDotPlaceholder, StringComparison.Ordinal))
+            if (k.Contains(EnvDotPlaceholder, StringComparison.Ordinal))
             {
                 // Normalizing after the replacement keeps the dot inside one key segment instead
                 // of splitting it.
-                var dotNormalized = NormalizeKey(normalized.Replace(EnvDotPlaceholder, EnvDotReplacement, StringComparison.Ordinal));
+                var dotNormalized = NormalizeKey(k.Replace(EnvDotPlaceholder, EnvDotReplacement, StringComparison.Ordinal));
                 data[dotNormalized] = v;
             }
         }
