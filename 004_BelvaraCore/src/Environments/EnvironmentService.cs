@@ -222,6 +222,12 @@ namespace Belvara.Core.Environments
 
             // Looked up before loading so the stale instance can be swapped out.
             var existingEnv = project.Environments.FirstOrDefaultByPath(path);
+            if (existingEnv is null)
+            {
+                // An untracked file is handled like a new one, with its directory and id checks.
+                await FileCreated(path);
+                return;
+            }
 
             EnvironmentFile environment;
             try
@@ -246,8 +252,7 @@ namespace Belvara.Core.Environments
             SortEnvironments(project);
             _environmentEvents.OnEnvironmentsChanged(project.Environments, external: true);
 
-            // When the file is unknown, existingEnv is null; that also matches when no environment
-            // is active, so the new one becomes active.
+            // The reloaded instance replaces the active one when it has the same id.
             if (project.ActiveEnvironment?.Id == existingEnv?.Id)
             {
                 // if this is the active environment, change path pointer to new environment
