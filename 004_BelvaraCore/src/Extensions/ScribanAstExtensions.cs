@@ -143,8 +143,8 @@ internal static class ScribanAstExtensions
                 return child.FindMostSpecific(position);
             }
 
-            // Line distance takes priority; column distance alone is compared when the line is not
-            // closer.
+            // Line distance takes priority; column distance only breaks ties between equally close
+            // lines.
             var (lineDistance, columnDistance) = child.Span.GetDistanceTo(position);
 
             if (lineDistance < minLineDistance)
@@ -154,7 +154,7 @@ internal static class ScribanAstExtensions
 
                 closestChild = child;
             }
-            else if (columnDistance < minColumnDistance)
+            else if (lineDistance == minLineDistance && columnDistance < minColumnDistance)
             {
                 minColumnDistance = columnDistance;
 
