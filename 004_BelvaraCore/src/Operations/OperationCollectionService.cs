@@ -232,9 +232,8 @@ public class OperationCollectionService : IFileWatcher
                 throw new DirectoryDeleteException(ex);
             }
 
-            // This raises OperationDirectoryDeleted, not OperationCollectionDeleted, even though a
-            // collection was deleted.
-            _events.OnOperationDirectoryDeleted(fullPath);
+            // This raises OperationCollectionDeleted for the deleted collection.
+            _events.OnOperationCollectionDeleted(fullPath);
         }
     }
 
@@ -309,9 +308,8 @@ public class OperationCollectionService : IFileWatcher
     }
 
     /// <summary>
-    /// Every operation under oldPath is repointed. Only the first occurrence of oldPath is
-    /// replaced, and because the check is a plain prefix test, a sibling such as "/a/b2" also
-    /// matches oldPath "/a/b".
+    /// Every operation under oldPath is repointed. The check matches whole path segments, so a
+    /// sibling such as "/a/b2" does not match oldPath "/a/b".
     /// </summary>
     internal async Task MoveOperationDirectory(IProject project, string oldPath, string newPath)
     {
@@ -323,7 +321,7 @@ public class OperationCollectionService : IFileWatcher
             {
                 var op = collection.ToAbsPath(collection.Operations[i]);
 
-                if (op.StartsWith(oldPath, StringComparison.Ordinal))
+                if (op == oldPath || op.StartsWith(Path.TrimEndingDirectorySeparator(oldPath) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
                 {
                     op = op.Replace(oldPath, newPath, StringComparison.Ordinal);
                     collection.Operations[i] = collection.ToRelPath(op);
