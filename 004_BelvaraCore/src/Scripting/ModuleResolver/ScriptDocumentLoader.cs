@@ -6,7 +6,7 @@ namespace Belvara.Core.Scripting.ModuleResolver;
 
 /// <summary>
 /// Loads script modules for the engine by asking each resolver in turn, falling back to the default
-/// loader, and caching every result by its specifier text.
+/// loader, and caching every result by the importing document and specifier.
 /// </summary>
 public class ScriptDocumentLoader : DocumentLoader
 {
@@ -14,8 +14,9 @@ public class ScriptDocumentLoader : DocumentLoader
     private readonly List<IScriptModuleResolver> _resolvers;
 
     /// <summary>
-    /// Keyed by the raw specifier, so the same specifier imported from different folders returns
-    /// whichever document was loaded first.
+    /// Keyed by the importing source's Uri together with the specifier, so the same specifier
+    /// imported from different folders loads its own document; a resolved module is also kept under
+    /// its location, so one file stays one document.
     /// </summary>
     private readonly Dictionary<string, Document> _documentCache = new();
 
@@ -34,7 +35,7 @@ public class ScriptDocumentLoader : DocumentLoader
         DocumentCategory category,
         DocumentContextCallback contextCallback)
     {
-        if (_documentCache.TryGetValue(specifier, out Document? cachedDocument))
+        if (_documentCache.TryGetValue(CacheKey(sourceInfo, specifier), out Document? cachedDocument))
         {
             _logger.LogDebug("found script module {Specifier} in cache", specifier);
             return cachedDocument;
@@ -48,8 +49,13 @@ public class ScriptDocumentLoader : DocumentLoader
             contextCallback);
         // Covers the resolver path; the fallback path also stores its result in
         // GetDefaultDocument, so this write repeats that one.
-        _documentCache[specifier] = document;
+        _documentCache[CacheKey(sourceInfo, specifier)] = document;
         return document;
+    }
+
+    private static string CacheKey(DocumentInfo? sourceInfo, string specifier)
+    {
+        return $"{sourceInfo?.Uri}\n{specifier}";
     }
 
     private async Task<Document> LoadDocumentOrFallback(
@@ -75,6 +81,13 @@ public class ScriptDocumentLoader : DocumentLoader
                 contextCallback);
         }
 
+        // A module reached through other specifiers or folders reuses its document, so the engine
+        // evaluates it once.
+        if (_documentCache.TryGetValue(module.Location.ToString(), out Document? loadedDocument))
+        {
+            return loadedDocument;
+        }
+
         DocumentInfo documentInfo = new(module.Location)
         {
             Category = category,
@@ -84,7 +97,7 @@ public class ScriptDocumentLoader : DocumentLoader
         // loader would allow.
         settings.LoadCallback?.Invoke(ref documentInfo);
 
-        return new StringDocument(documentInfo, module.Content);
+        return _documentCache[module.Location.ToString()] = new StringDocument(documentInfo, module.Content);
     }
 
     private async Task<ScriptModule?> LoadModule(Uri? source, string specifier)
@@ -114,7 +127,7 @@ public class ScriptDocumentLoader : DocumentLoader
             specifier,
             category,
             contextCallback);
-        _documentCache[specifier] = document;
+        _documentCache[CacheKey(sourceInfo, specifier)] = document;
         return document;
     }
 }
