@@ -10,10 +10,10 @@ internal static class ScriptImportResolver
     /// <summary>
     /// Group 1 is the quoted specifier after "from" in an import or export; group 2 is the path of
     /// a triple-slash reference directive. Imports without "from", such as bare side-effect
-    /// imports, are not matched.
+    /// imports, are not matched. Named bindings in braces may span lines.
     /// </summary>
     private static readonly Regex ImportRegex = new(
-        @"(?:(?:(?:import)|(?:export))(?:.)*?from\s+[""']([^""']+)[""'])|(?:\/+\s+<reference\s+path=[""']([^""']+)[""']\s+\/>)",
+        @"(?:(?:(?:import)|(?:export))(?:[^{\n]|\{[^}]*\})*?from\s+[""']([^""']+)[""'])|(?:\/+\s+<reference\s+path=[""']([^""']+)[""']\s+\/>)",
         RegexOptions.Compiled);
 
     /// <summary>
