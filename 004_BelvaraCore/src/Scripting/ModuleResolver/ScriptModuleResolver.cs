@@ -15,7 +15,7 @@ public class ScriptModuleResolver
     private readonly StatusMessageService _statusMessageService;
 
     /// <summary>
-    /// Holds both module specifiers and absolute type locations, so each is visited once per call
+    /// Holds both module locations and absolute type locations, so each is visited once per call
     /// and cycles end.
     /// </summary>
     private readonly HashSet<string> _resolvedImports = [];
@@ -86,7 +86,10 @@ public class ScriptModuleResolver
 
         // Marked before recursing so a module importing itself, directly or through others, is not
         // resolved again.
-        _resolvedImports.Add(moduleName);
+        if (!_resolvedImports.Add(module.Location.ToString()))
+        {
+            return true;
+        }
 
         await ResolveTypes(resolver, module);
         await ResolveRecursiveFromCode(resolver, module.Location, module.Content);
