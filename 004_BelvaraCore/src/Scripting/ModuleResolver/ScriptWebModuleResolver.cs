@@ -110,6 +110,11 @@ public class ScriptWebModuleResolver : IScriptModuleResolver
             _logger.LogError(e, "could not fetch types {Status} at {TypesUri}", e.StatusCode, typesUri);
             return null;
         }
+        catch (OperationCanceledException e)
+        {
+            _logger.LogError(e, "fetching types timed out or was cancelled at {TypesUri}", typesUri);
+            return null;
+        }
     }
 
     private async Task<ScriptModule?> Resolve(string name, Uri moduleUri)
