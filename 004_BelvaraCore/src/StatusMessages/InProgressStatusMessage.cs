@@ -64,11 +64,18 @@ public class InProgressStatusMessage : IDisposable
 
     public void Success(string? localizedOverwriteMsg = null)
     {
-        // Success is dropped while the delayed message is still pending, so a run that finishes
-        // before the delay shows neither in-progress nor success.
-        if (_errored || _disposed || _inProgressMessage == null)
+        // Success is only recorded while the delayed message is still pending, so a run that
+        // finishes before the delay shows neither in-progress nor success.
+        if (_errored || _disposed)
         {
-            // Delayed in progress message has not been shown yet or this instance is already disposed
+            // This instance has already failed or is already disposed
+            return;
+        }
+
+        if (_inProgressMessage == null)
+        {
+            // Delayed in progress message has not been shown yet
+            _successed = true;
             return;
         }
 
