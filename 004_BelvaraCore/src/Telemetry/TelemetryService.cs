@@ -81,7 +81,7 @@ public sealed class TelemetryService : IAsyncDisposable, IDisposable
     {
         // Changes the in-memory flag first, so later Track calls follow it while the stored
         // setting is still being written.
-        _disabled = !enabled;
+        _disabled = !(enabled && !_config.DisableTelemetry);
 
         await _serviceProvider.WithService<AppInfoService>(appInfoService =>
             appInfoService.SetTelemetryEnabled(enabled));
