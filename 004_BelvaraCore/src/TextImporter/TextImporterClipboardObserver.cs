@@ -11,17 +11,18 @@ namespace Belvara.Core.TextImporter
         : IActiveProjectSetHook, IDisposable
     {
         /// <summary>
-        /// Subscribes on each active project set, so repeated calls add the handler more than once.
+        /// Subscribes on each active project set, keeping a single handler across repeated calls.
         /// </summary>
         public Task ActiveProjectSet(IProject project)
         {
+            clipboard.ClipboardContentChanged -= ClipboardContentChanged;
             clipboard.ClipboardContentChanged += ClipboardContentChanged;
             return Task.CompletedTask;
         }
 
 
         /// <summary>
-        /// Removes one subscription only.
+        /// Removes the subscription.
         /// </summary>
         public void Dispose()
         {
