@@ -170,7 +170,7 @@ namespace Belvara.Core.Tracing
 
             var isBelvaraEvent = IsBelvaraEventSource(eventData.EventSource);
 
-            // Events from other sources pass only with the Tracing flag and while not paused.
+            // Events from other sources pass only with the Logged flag and while not paused.
             if (!isBelvaraEvent && (_ignoreNonBelvaraEvents || !EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.Logged))) return;
 
             // The allowed set is shared by the threads that write events, so the check and the add
@@ -193,9 +193,11 @@ namespace Belvara.Core.Tracing
 
                 if (isBelvaraEvent && EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.HasMetaEvent))
                 {
-                    // With meta processing off, meta events are dropped, so no real event waits
-                    // for them.
-                    if (!InvokerEventTracer.MetaEventProcessingEnabled) return;
+                    // Meta events are dropped with meta processing off, and whenever the real events
+                    // they belong to are dropped, so none is left over for a later real event.
+                    if (!InvokerEventTracer.MetaEventProcessingEnabled
+                        || _ignoreNonBelvaraEvents
+                        || !EventTypeConfigHasFlag(eventData.EventName, EventTypeTracingFlags.Logged)) return;
 
                     _belvaraMetaEventsForMetaEvent[eventData.EventName].Writer.TryWrite(eventData);
                 }
