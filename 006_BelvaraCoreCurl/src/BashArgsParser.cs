@@ -122,6 +122,15 @@ public static class BashArgsParser
 
         public void ClearQuote(char c)
         {
+            // A backslash-escaped double quote inside double quotes is kept without its backslash and
+            // does not close the quote.
+            if (c == Quote && EndsWithEscape())
+            {
+                _stringBuilder.Remove(_stringBuilder.Length - 1, 1);
+                Append(c);
+                return;
+            }
+
             StartQuote = NullChar;
 
             if (_appendEndQuote)
@@ -129,6 +138,17 @@ public static class BashArgsParser
                 Append(c);
                 _appendEndQuote = false;
             }
+        }
+
+        private bool EndsWithEscape()
+        {
+            var count = 0;
+            while (count < _stringBuilder.Length && _stringBuilder[_stringBuilder.Length - 1 - count] == '\\')
+            {
+                count++;
+            }
+
+            return count % 2 == 1;
         }
 
         public void Append(char c)
