@@ -161,7 +161,7 @@ public class HistoryStorage
         }
 
         // Trimming runs after the insert so the new entry is counted against the limits.
-        await RemoveOldestEntries(project, operation.Path, operation.InvokerName);
+        await RemoveOldestEntries(project, operation.Path);
     }
 
     public async Task DeleteEntries(Project project, string operationPath)
@@ -173,7 +173,7 @@ public class HistoryStorage
         }
     }
 
-    private async Task RemoveOldestEntries(Project project, string operationPath, string invokerName)
+    private async Task RemoveOldestEntries(Project project, string operationPath)
     {
         // Queries are newest-first, so Skip(limit) yields everything beyond each limit: global,
         // per project and per operation. An entry over several limits appears more than once, so
@@ -191,9 +191,8 @@ public class HistoryStorage
         {
             foreach (var historyEntry in toDelete)
             {
-                // The hook is chosen by the invoker of the new entry, not of each entry being
-                // deleted.
-                var invokerAdapter = _storageHooks.GetAdapter(invokerName);
+                // The hook is chosen by the invoker of each entry being deleted.
+                var invokerAdapter = _storageHooks.GetAdapter(historyEntry.Operation.InvokerName);
                 if (invokerAdapter != null)
                 {
                     await invokerAdapter.PrepareHistoryEntryForDeletion(historyEntry);
