@@ -96,6 +96,7 @@ internal static class ProtoFileDescriptorDependencyTreeBuilder
         ISet<string> seenNames
     )
     {
+        var emitted = new List<Node>();
         foreach (var node in nodes)
         {
             // A file is emitted once, and only after all its imports are; a file visited too early
@@ -103,11 +104,12 @@ internal static class ProtoFileDescriptorDependencyTreeBuilder
             if (node.Proto.Dependency.All(seenNames.Contains) && seenNames.Add(node.Proto.Name))
             {
                 result.Add(node.Proto);
+                emitted.Add(node);
             }
         }
 
-        // Recursively walk the tree for the remaining nodes
-        foreach (var initialNode in nodes)
+        // Recursively walk the tree from the nodes emitted here
+        foreach (var initialNode in emitted)
         {
             WalkTree(initialNode.Dependents, result, seenNames);
         }
