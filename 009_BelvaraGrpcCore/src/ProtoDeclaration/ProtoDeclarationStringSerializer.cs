@@ -104,10 +104,10 @@ public class ProtoDeclarationStringSerializer
                 EnqueueTransientDescriptors(field.MapValueField());
                 break;
             case FieldType.Message or FieldType.Group:
-                EnqueueDescriptor(field.MessageType, field.ContainingType);
+                EnqueueDescriptor(field.MessageType, field.MessageType.ContainingType is null ? null : field.ContainingType);
                 break;
             case FieldType.Enum:
-                EnqueueDescriptor(field.EnumType, field.ContainingType);
+                EnqueueDescriptor(field.EnumType, field.EnumType.ContainingType is null ? null : field.ContainingType);
                 break;
         }
     }
