@@ -121,9 +121,18 @@ public class CurlGrpcWebTextImporter(
         }
 
         var method = protoRegistryAccessor.FindMethod(operation.Details.MethodFqn, operation.ImportStreamId);
-        // The body is read as base64 of the raw message bytes, so the data must hold no grpc-web
-        // frame header. Invalid base64 throws FormatException.
+        // The body is read as base64 of the message bytes, and a leading grpc-web data frame
+        // header is dropped when present. Invalid base64 throws FormatException.
         var data = Convert.FromBase64String(dataStr);
+        if (data.Length >= 5 && data[0] == 0)
+        {
+            var length = (uint)(data[1] << 24 | data[2] << 16 | data[3] << 8 | data[4]);
+            if (length <= (uint)(data.Length - 5))
+            {
+                data = data[5..(5 + (int)length)];
+            }
+        }
+
         var message = new ReflectionMessage(method.InputType, data);
         var jsonFormatter = jsonFormatterFactory.CreateFormatter(operation.ImportStreamId);
 
