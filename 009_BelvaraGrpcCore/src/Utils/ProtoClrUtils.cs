@@ -35,8 +35,8 @@ internal static class ProtoClrUtils
             return new ReflectionMessage(field.MessageType, message);
         }
 
-        // Each element is wrapped with the same field, so a repeated or map field of messages
-        // yields nested ReflectionMessage items, not repeated fields.
+        // Each element is wrapped with the same field (map values with the entry's value field), so a
+        // repeated or map field of messages yields nested ReflectionMessage items, not repeated fields.
         if (value is IList<dynamic> list)
         {
             var repeatedField = ProtoRepeatedUtils.CreateClrInstance(field);
@@ -53,7 +53,7 @@ internal static class ProtoClrUtils
             var mapField = ProtoMapUtils.CreateClrInstance(field);
             foreach (var (key, val) in dictionary)
             {
-                mapField[key] = WrapAsReflectionMessage(field, val);
+                mapField[key] = WrapAsReflectionMessage(field.MapValueField(), val);
             }
 
             return mapField;
