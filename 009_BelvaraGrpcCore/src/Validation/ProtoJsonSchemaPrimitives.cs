@@ -20,8 +20,8 @@ internal static class ProtoJsonSchemaPrimitives
         {
             case FieldType.Double:
             case FieldType.Float:
-                // Every part of the float pattern is optional, so MinLength 1 is what rejects an
-                // empty string.
+                // The float pattern needs at least one digit or a named value; MinLength 1 also
+                // rejects an empty string.
                 return new JsonSchemaProperty
                 {
                     Description = field.GetComment(),
@@ -110,7 +110,7 @@ internal static class ProtoJsonSchemaPrimitives
         {
             case FieldType.Double:
             case FieldType.Float:
-                return @"^-?[0-9]*(\.[0-9]+)?$";
+                return @"^(-?([0-9]+(\.[0-9]*)?|\.[0-9]+)([eE][+-]?[0-9]+)?|NaN|-?Infinity)$";
 
             case FieldType.Int64:
             case FieldType.Int32:
