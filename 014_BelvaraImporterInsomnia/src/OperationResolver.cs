@@ -172,6 +172,11 @@ internal class OperationResolver(AuthConfigResolver authConfigResolver, IPathPro
       return url.Replace("grpcs://", "https://", StringComparison.Ordinal);
     }
 
+    if (url.StartsWith("grpc://", StringComparison.Ordinal))
+    {
+      return "http://" + url["grpc://".Length..];
+    }
+
     return "http://" + url;
   }
 
