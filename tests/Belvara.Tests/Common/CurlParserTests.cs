@@ -32,6 +32,7 @@ public class CurlParserTests
     [Theory]
     [InlineData("-d a=1 -d b=2", "a=1&b=2")]
     [InlineData("--data-raw '{\"x\": 1}'", "{\"x\": 1}")]
+    [InlineData("--data-raw \"{\\\"x\\\": 1}\"", "{\"x\": 1}")]
     [InlineData("--data-raw a=1 -d b=2", "a=1&b=2")]
     [InlineData("--data-urlencode 'q=a b' --data-urlencode '=c&d'", "q=a+b&c%26d")]
     public void Data(string args, string expected)

@@ -1,5 +1,6 @@
 using Belvara.Core.Api.Subscription;
 using Belvara.Core.AppInfos;
+using Belvara.Core.Telemetry;
 using Belvara.Data;
 using Belvara.Data.Api.FileSystem;
 using Belvara.Data.Api.Models;
@@ -45,6 +46,19 @@ public class AppStartTests
         Assert.Equal(AppLaunchInfo.NoUpdate, service.AppInfo.LaunchInfo);
         Assert.Equal(installationId, service.AppInfo.InstallationId);
         Assert.Equal(AppTheme.Dark, service.AppInfo.Theme);
+    }
+
+    [Fact]
+    public async Task EnablingTelemetry_StaysOffWhileConfigDisablesIt()
+    {
+        using var host = new CoreTestHost();
+        await Initialize(host);
+        var telemetry = host.Services.GetRequiredService<TelemetryService>();
+
+        await telemetry.SetEnabled(true);
+
+        Assert.False(telemetry.IsEnabled);
+        Assert.True(host.Services.GetRequiredService<AppInfoService>().AppInfo.TelemetryEnabled);
     }
 
     private static async Task Initialize(CoreTestHost host)

@@ -28,6 +28,23 @@ public class EnvironmentServiceTests
         await Assert.ThrowsAsync<EnvironmentNotFoundException>(() => service.SetActiveEnvironment("staging"));
     }
 
+    [Fact]
+    public async Task CopiedEnvironmentFile_KeepingItsId_IsNotAddedTwice()
+    {
+        using var host = new CoreTestHost();
+        await using var scope = await host.OpenNewProject();
+        var service = scope.ServiceProvider.GetRequiredService<EnvironmentService>();
+        var dev = await service.AddEnvironment(NewEnvironment("dev"));
+        var copy = Path.Join(host.Root, "project", "dev copy.krenv");
+        File.Copy(Path.Join(host.Root, "project", "dev.krenv"), copy);
+
+        // A copied file is reported as created and then as changed.
+        await service.FileCreated(copy);
+        await service.FileChanged(copy);
+
+        Assert.Equal("dev", service.GetEnvironment(dev.Id).Name);
+    }
+
     internal static Environment NewEnvironment(string name, string globalContent = "{}") => new()
     {
         Name = name,

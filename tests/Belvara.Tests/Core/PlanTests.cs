@@ -34,6 +34,25 @@ public class PlanTests
         Assert.Equal(alwaysUseProPlan, File.Exists(Path.Join(host.Root, "project", "all.krcol")));
     }
 
+    [Fact]
+    public async Task MovingDirectory_LeavesSiblingDirectoryEntriesOfCollections()
+    {
+        using var host = new CoreTestHost(alwaysUseProPlan: true);
+        await using var scope = await host.OpenNewProject();
+        var project = Path.Join(host.Root, "project");
+        Directory.CreateDirectory(Path.Join(project, "api"));
+        Directory.CreateDirectory(Path.Join(project, "api2"));
+        var collection = Path.Join(project, "all.krcol");
+        await File.WriteAllTextAsync(collection, """{"operations": ["api/a.krop", "api2/b.krop"]}""");
+
+        await scope.ServiceProvider.GetRequiredService<OperationDirectoryService>()
+            .MoveOperationDirectory(Path.Join(project, "api"), Path.Join(project, "rest"));
+
+        var stored = await File.ReadAllTextAsync(collection);
+        Assert.Contains("\"rest/a.krop\"", stored);
+        Assert.Contains("\"api2/b.krop\"", stored);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -56,5 +75,34 @@ public class PlanTests
         }
 
         Assert.Equal(alwaysUseProPlan, host.Services.GetRequiredService<VariableState>().Contains("ran"));
+    }
+
+    [Fact]
+    public async Task OperationScript_ModulesInTwoFoldersImportTheirOwnRelativeFile()
+    {
+        using var host = new CoreTestHost(alwaysUseProPlan: true, services => services.AddBelvaraRestCore());
+        await using var scope = await host.OpenNewProject();
+        var dir = Path.Join(host.Root, "project");
+        foreach (var name in new[] { "a", "b" })
+        {
+            Directory.CreateDirectory(Path.Join(dir, name));
+            File.WriteAllText(Path.Join(dir, name, "mod.js"), "export { x } from './util.js';");
+            File.WriteAllText(Path.Join(dir, name, "util.js"), $"export const x = '{name}';");
+        }
+
+        var operations = scope.ServiceProvider.GetRequiredService<OperationService>();
+        var path = Path.Join(dir, "call.krop");
+        await operations.CreateOperation("rest", "call", null, null);
+        var operation = await operations.LoadOperationWithDetails(path);
+        operation.Script = new OperationScript { Content = "import { x as a } from './a/mod.js'; import { x as b } from './b/mod.js'; belvara.variables.set('ab', a + b);" };
+        await operations.StoreOperation(operation);
+
+        await using (var invoker = scope.ServiceProvider.GetRequiredService<InvokerScopeFactory>().CreateOperationInvokerScope(path, disableScripts: false))
+        {
+            await invoker.Initialize();
+            await invoker.Start();
+        }
+
+        Assert.Equal("ab", host.Services.GetRequiredService<VariableState>().Get("ab")?.GetString());
     }
 }

@@ -9,6 +9,7 @@ using Belvara.Grpc.Core.Importer.ProtoFileDescriptorSet;
 using Belvara.Grpc.Core.Importer.ServerReflection;
 using Belvara.Grpc.Core.Invoker;
 using Belvara.Grpc.Core.Operations;
+using Belvara.Grpc.Core.TextImporter;
 using Belvara.Grpc.Core.TextImporter.GrpCurl;
 using Belvara.Grpc.Core.Tracing;
 using Belvara.Grpc.Data.Models;
@@ -71,6 +72,21 @@ public sealed class GrpcTests : IAsyncLifetime
         var expected = new[] { "Unary", "ServerStream", "ClientStream", "Duplex" }.Select(m => $"{Service}.{m}");
         Assert.Superset(expected.ToHashSet(), missing.Select(x => x.ImportId).ToHashSet());
         Assert.Contains(missing, x => x.OperationPath == Path.Join("belvara", "test", "TestService", "Unary"));
+    }
+
+    [Fact]
+    public async Task Import_DescriptorSetWithImportCycle_ListsTheOtherFilesMethods()
+    {
+        var set = new FileDescriptorSet();
+        set.File.Add(FileDescriptorProto.Parser.ParseFrom(TestServiceReflection.Descriptor.SerializedData));
+        set.File.Add(new FileDescriptorProto { Name = "b.proto", Dependency = { "google/protobuf/timestamp.proto", "c.proto" } });
+        set.File.Add(new FileDescriptorProto { Name = "c.proto", Dependency = { "b.proto" } });
+        var path = Path.Join(_host.Root, "cycle.pb");
+        File.WriteAllBytes(path, set.ToByteArray());
+
+        var missing = await Import<ProtoFileDescriptorSetImporter, ProtoFileDescriptorSetImporterOptions>(new() { Files = [path] });
+
+        Assert.Contains(missing, x => x.Item2 == $"{Service}.Unary");
     }
 
     [Theory]
@@ -144,6 +160,18 @@ public sealed class GrpcTests : IAsyncLifetime
         var messages = await Invoke(operation);
         Assert.Contains("hello bob", Assert.Single(messages.OfType<GrpcResponseMessage>()).JsonContent);
         Assert.Contains(Assert.Single(messages.OfType<GrpcResponseHeaders>()).Header, h => h is { Key: "x-test", Value: "7" });
+    }
+
+    [Fact]
+    public async Task TextImport_CurlGrpcWebTextWithFrameHeader_KeepsTheRequest()
+    {
+        var message = new TestRequest { Name = "bob" }.ToByteArray();
+        var body = Convert.ToBase64String([0, 0, 0, 0, (byte)message.Length, .. message]);
+        var command = $"curl '{_server.WebEndpoint}/{Service}/Unary' -H 'Content-Type: application/grpc-web-text' --data-raw '{body}'";
+
+        var operation = await Run<CurlGrpcWebTextImporter, GrpcOperation>(x => Task.FromResult(x.CreateOperation(command)));
+
+        Assert.Contains("\"name\": \"bob\"", operation.Requests[0].JsonContent);
     }
 
     private GrpcOperation NewOperation(string method, GrpcMode mode, string json)

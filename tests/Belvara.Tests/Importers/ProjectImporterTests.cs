@@ -145,6 +145,14 @@ public sealed class ProjectImporterTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task InsomniaExport_GrpcSchemeUrl_BecomesAnHttpEndpoint()
+    {
+        await Import("insomnia_importer", InsomniaExport.Replace("\"url\":\"localhost:5000\"", "\"url\":\"grpc://localhost:5000\""));
+
+        Assert.Equal("http://localhost:5000", (await Load<GrpcOperationDetail, GrpcRequest>("say")).Details.Endpoint);
+    }
+
+    [Fact]
     public async Task InsomniaExport_OtherVersion_GivesItsErrorMessage()
     {
         var ex = await Assert.ThrowsAnyAsync<BelvaraException>(() => Import("insomnia_importer", """{"__export_format":3,"resources":[]}"""));

@@ -122,6 +122,7 @@ public sealed class RestTests : IAsyncLifetime
                 [
                     new() { Name = "text", Type = MultipartRequestContentType.Raw, TextContent = new() { Content = "{{ env.token }}" } },
                     new() { Name = "upload", Type = MultipartRequestContentType.File, FileContent = new() { Path = "upload.txt" } },
+                    new() { Name = "json", Type = MultipartRequestContentType.Raw, ContentType = "application/json", TextContent = new() { Content = "{}" } },
                 ],
             };
         });
@@ -143,6 +144,7 @@ public sealed class RestTests : IAsyncLifetime
         Assert.Contains("name=text\r\n\r\nt-1\r\n", multipart.Body);
         Assert.Contains("name=upload; filename=upload.txt", multipart.Body);
         Assert.Contains("\r\n\r\nfile-content\r\n", multipart.Body);
+        Assert.Contains("Content-Type: application/json\r\n", multipart.Body);
         var form = _received.Single(x => x.Method == "PUT");
         Assert.Equal("application/x-www-form-urlencoded", form.Headers["Content-Type"]);
         Assert.Equal("a=1+2&b=%26", form.Body);
@@ -158,6 +160,10 @@ public sealed class RestTests : IAsyncLifetime
         Assert.Equal(2, events.Count);
         Assert.Equal(("1", "tick", """{"n":1}""", RestResponseContentType.Json), (events[0].Id, events[0].Event, events[0].Data, events[0].GuessedContentType));
         Assert.Equal((null, "two"), (events[1].Event, events[1].Data));
+
+        await CreateOperation("sse-crlf", op => op.Details.Path = "/sse-crlf");
+        var crlfEvents = (await Invoke("sse-crlf")).OfType<RestStreamedEventMessage>();
+        Assert.Equal(["one", "two"], crlfEvents.Select(e => e.Data));
     }
 
     [Fact]
@@ -198,6 +204,11 @@ public sealed class RestTests : IAsyncLifetime
             var get = await Load(Path.Join(name, resource, "GET {id}"));
             Assert.Equal(("GET", $"/{resource}/{{id}}", "id"), (get.Details.Method, get.Details.Path, get.Details.PathParams!.Single().Key));
         }
+
+        // An edited file is imported again, also where the importer may use its cache.
+        await File.WriteAllTextAsync(Path.Join(ProjectDir, "pets.json"), OpenApiJson.Replace("pets", "cats"));
+        await importer.RunImporter(streams[0].Id, true);
+        Assert.Equal("/cats", (await Load(Path.Join("OpenApiFileImporter", "POST cats"))).Details.Path);
 
         await Get<TextImporterService>().Import("CurlRest",
             "curl 'http://127.0.0.1:9/a/b?q=1' -H 'X-A: b' -H 'Content-Type: application/json' --data-raw '{\"k\":1}'", "curl");
@@ -257,6 +268,7 @@ public sealed class RestTests : IAsyncLifetime
             {
                 "/openapi.json" => ("application/json", OpenApiJson.Replace("pets", "dogs")),
                 "/sse" => ("text/event-stream", "id: 1\nevent: tick\ndata: {\"n\":1}\n\ndata: two\n\n"),
+                "/sse-crlf" => ("text/event-stream", "data: one\r\n\r\ndata: two\r\n\r\n"),
                 _ => ("application/json", $$"""{"method":"{{request.HttpMethod}}"}"""),
             };
             context.Response.ContentType = contentType;
