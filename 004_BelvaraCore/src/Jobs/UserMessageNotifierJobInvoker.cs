@@ -5,7 +5,7 @@ using Microsoft.Extensions.Logging;
 namespace Belvara.Core.Jobs;
 
 /// <summary>
-/// Starts the hourly message check whenever a project becomes active.
+/// Starts the hourly message check when the first project becomes active.
 /// </summary>
 public sealed class UserMessageNotifierJobInvoker
     : BaseJobInvoker<UserMessageNotifierJob>, IActiveProjectSetHook
@@ -19,11 +19,15 @@ public sealed class UserMessageNotifierJobInvoker
         JobInterval = TimeSpan.FromHours(1);
     }
 
+    private int _started;
+
     public Task ActiveProjectSet(IProject project)
     {
-        // Fire-and-forget; each project activation starts another loop next to any already
-        // running.
-        Task.Run(Start).ConfigureAwait(false);
+        // Fire-and-forget; later project activations find the loop running and start no other.
+        if (Interlocked.Exchange(ref _started, 1) == 0)
+        {
+            Task.Run(Start).ConfigureAwait(false);
+        }
 
         return Task.CompletedTask;
     }
