@@ -95,10 +95,10 @@ public class HttpHeaders
 
         if (ByName.TryGetValue(headerName, out var headerValues) &&
             headerValues.FirstOrDefault() is { } firstHeaderValue &&
-            parser(firstHeaderValue, out var contentType))
+            parser(firstHeaderValue, out var parsedValue))
         {
-            _parsedValues[headerName] = contentType;
-            return contentType;
+            _parsedValues[headerName] = parsedValue;
+            return parsedValue;
         }
 
         _parsedValues[headerName] = null;

@@ -9,7 +9,7 @@ public static class OpenApiOperationExtensions
     /// <summary>
     /// Takes the schema of the first request body media type that maps to the content type.
     /// </summary>
-    public static bool TryGetSchemaForForContentType(this OpenApiOperation operation, RestRequestContentType contentType, out OpenApiSchema schema)
+    public static bool TryGetSchemaForContentType(this OpenApiOperation operation, RestRequestContentType contentType, out OpenApiSchema schema)
     {
         foreach (var (mimeType, mediaType) in operation.RequestBody?.Content ?? new Dictionary<string, OpenApiMediaType>())
         {

@@ -99,7 +99,7 @@ public abstract class BaseOpenApiImporter<TOptions> : IImporter<TOptions, RestOp
         IImportStream<TOptions> importStream,
         IEnumerable<IOperationWithDetail<RestOperationDetail, RestRequest>> existingOperations)
     {
-        var existingMethods = existingOperations
+        var existingImportIds = existingOperations
             .Select(o => o.Details.ImportedOperationId)
             .WhereNotNull()
             .ToHashSet();
@@ -108,7 +108,7 @@ public abstract class BaseOpenApiImporter<TOptions> : IImporter<TOptions, RestOp
 
         foreach (var operation in importedOperations)
         {
-            if (!existingMethods.Contains(operation.ImportId))
+            if (!existingImportIds.Contains(operation.ImportId))
             {
                 var path = GenerateOperationPath(operation);
                 yield return (path, operation.ImportId);

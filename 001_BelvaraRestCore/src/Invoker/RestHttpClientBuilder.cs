@@ -20,13 +20,13 @@ public class RestHttpClientBuilder
         _certificateProvider = certificateProvider;
     }
 
-    public async Task<HttpClient> CreateHttpClient(IRestHttpClientOptions options, IOperationAuthState? authState, Guid? clientCertificateId, bool infiniteTimout = true)
+    public async Task<HttpClient> CreateHttpClient(IRestHttpClientOptions options, IOperationAuthState? authState, Guid? clientCertificateId, bool infiniteTimeout = true)
     {
         var handler = await CreateMessageHandler(options, authState, clientCertificateId);
         // The client owns the handler chain, so disposing the client also disposes the handlers
         // and any client certificate cleanup wrapper.
         var httpClient = new HttpClient(handler, true);
-        if (infiniteTimout)
+        if (infiniteTimeout)
         {
             // Defaults to no timeout; cancellation is left to the caller's token instead.
             httpClient.Timeout = Timeout.InfiniteTimeSpan;

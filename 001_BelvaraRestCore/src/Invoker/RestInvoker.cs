@@ -183,10 +183,10 @@ public sealed class RestInvoker : IInvoker<RestRequest>, IDisposable
                 Message = socketException.Message,
                 Detail = string.Format(CultureInfo.InvariantCulture, Strings.Exceptions_RestCallSocketError, socketException.ErrorCode)
             },
-            BelvaraException kexception => new RestErrorDetailsMessage
+            BelvaraException belvaraException => new RestErrorDetailsMessage
             {
                 Message = Strings.Exceptions_RestCallUnknown,
-                Detail = kexception.LocalizedMessage
+                Detail = belvaraException.LocalizedMessage
             },
             _ => new RestErrorDetailsMessage
             {
@@ -249,19 +249,19 @@ public sealed class RestInvoker : IInvoker<RestRequest>, IDisposable
         // Server-Timing values are collected from response headers, content headers and trailers,
         // in that order, and parsed together.
         var serverTimingHeaders = new List<string>();
-        if (response.Headers.TryGetValues("Server-Timing", out var headers1))
+        if (response.Headers.TryGetValues("Server-Timing", out var responseValues))
         {
-            serverTimingHeaders.AddRange(headers1);
+            serverTimingHeaders.AddRange(responseValues);
         }
 
-        if (response.Content.Headers.TryGetValues("Server-Timing", out var headers2))
+        if (response.Content.Headers.TryGetValues("Server-Timing", out var contentValues))
         {
-            serverTimingHeaders.AddRange(headers2);
+            serverTimingHeaders.AddRange(contentValues);
         }
 
-        if (response.TrailingHeaders.TryGetValues("Server-Timing", out var headers3))
+        if (response.TrailingHeaders.TryGetValues("Server-Timing", out var trailerValues))
         {
-            serverTimingHeaders.AddRange(headers3);
+            serverTimingHeaders.AddRange(trailerValues);
         }
 
         // No message is sent when none of the three sources has a Server-Timing header.
@@ -278,8 +278,8 @@ public sealed class RestInvoker : IInvoker<RestRequest>, IDisposable
     {
         // HTTP/3 only counts as required when the policy forbids falling back to a lower version;
         // RequestVersionOrLower still passes.
-        var requested3 = requestMessage.Version == HttpVersion.Version30 && requestMessage.VersionPolicy is HttpVersionPolicy.RequestVersionExact or HttpVersionPolicy.RequestVersionOrHigher;
-        if (requested3 && OperatingSystem.IsMacOS())
+        var http3Required = requestMessage.Version == HttpVersion.Version30 && requestMessage.VersionPolicy is HttpVersionPolicy.RequestVersionExact or HttpVersionPolicy.RequestVersionOrHigher;
+        if (http3Required && OperatingSystem.IsMacOS())
         {
             // Required HTTP/3 is rejected up front on macOS and never sent.
             throw new HttpVersionNotSupportedException(requestMessage.Version.ToString());

@@ -57,9 +57,9 @@ namespace Belvara.Rest.Core.Operations
 
         public RestOperationComputedDetails LoadComputedDetails(string importedOperationId, RestRequestContentType requestContentType, Guid? importStreamId)
         {
-            var importedDocument = _registryAccessor.GetOperationById(importedOperationId, importStreamId);
+            var importedOperation = _registryAccessor.GetOperationById(importedOperationId, importStreamId);
             // No matching import marks the operation as not imported and leaves the schema null.
-            if (importedDocument == null)
+            if (importedOperation == null)
             {
                 return new RestOperationComputedDetails
                 {
@@ -69,7 +69,7 @@ namespace Belvara.Rest.Core.Operations
 
             // The schema is null when the imported operation defines none for the request's
             // content type.
-            var schemaForContentType = importedDocument.OpenApiOperation.TryGetSchemaForForContentType(requestContentType, out var openApiSchema)
+            var schemaForContentType = importedOperation.OpenApiOperation.TryGetSchemaForContentType(requestContentType, out var openApiSchema)
                 ? _generator.GenerateJsonSchema(openApiSchema)
                 : null;
 

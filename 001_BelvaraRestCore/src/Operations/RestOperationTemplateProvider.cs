@@ -187,7 +187,7 @@ public class RestOperationTemplateProvider : IOperationTemplateProvider<RestOper
     /// </summary>
     private bool TryGetTextExampleContent(RestRequestContentType contentType, ImportedRestOperation? importedOperation, out object? content)
     {
-        if (importedOperation == null || !importedOperation.OpenApiOperation.TryGetSchemaForForContentType(contentType, out var schema))
+        if (importedOperation == null || !importedOperation.OpenApiOperation.TryGetSchemaForContentType(contentType, out var schema))
         {
             content = false;
             return false;

@@ -182,19 +182,19 @@ namespace Belvara.Rest.Core.RequestContentConverter
 
             contentAsStream.Position = 0;
 
-            var dataStream = new MultipartRequestContent();
+            var multipartContent = new MultipartRequestContent();
             // The boundary parameter name is matched case-insensitively; without a content type or
             // boundary the value stays null.
-            dataStream.Boundary = contentType?.Parameters.FirstOrDefault(x => BoundaryContentTypeParameterName.Equals(x.Name, StringComparison.OrdinalIgnoreCase))?.Value;
+            multipartContent.Boundary = contentType?.Parameters.FirstOrDefault(x => BoundaryContentTypeParameterName.Equals(x.Name, StringComparison.OrdinalIgnoreCase))?.Value;
 
             // An unknown charset name makes GetEncoding throw; a missing charset passes null and
             // leaves the encoding choice to the parser.
             var encoding = contentType?.CharSet != null ? Encoding.GetEncoding(contentType.CharSet) : null;
-            var parsedData = MultipartFormDataParser.Parse(contentAsStream, dataStream.Boundary, encoding, 4096);
+            var parsedData = MultipartFormDataParser.Parse(contentAsStream, multipartContent.Boundary, encoding, 4096);
 
             foreach (var parameter in parsedData.Parameters)
             {
-                dataStream.Entries.Add(new MultipartRequestContentEntry
+                multipartContent.Entries.Add(new MultipartRequestContentEntry
                 {
                     Name = parameter.Name,
                     Type = MultipartRequestContentType.Raw,
@@ -209,7 +209,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
             // stored.
             foreach (var file in parsedData.Files)
             {
-                dataStream.Entries.Add(new MultipartRequestContentEntry
+                multipartContent.Entries.Add(new MultipartRequestContentEntry
                 {
                     Name = file.Name,
                     Type = MultipartRequestContentType.File,
@@ -220,7 +220,7 @@ namespace Belvara.Rest.Core.RequestContentConverter
                 });
             }
 
-            return dataStream;
+            return multipartContent;
         }
     }
 }
