@@ -97,8 +97,8 @@ public static class CliOptionsReader
 
         if (typeof(T) == typeof(TimeSpan))
         {
-            return TimeSpan.TryParse(val, out var longValue)
-                ? (T)(object)longValue
+            return TimeSpan.TryParse(val, out var timeSpanValue)
+                ? (T)(object)timeSpanValue
                 : DefaultValueWithMessage(option, val, console);
         }
 

@@ -81,12 +81,12 @@ public class OperationPathResolver
 
         // Matcher results are kept only if they exist and carry the requested extension, compared
         // case-insensitively.
-        var paths2 = matcher
+        var globMatches = matcher
             .GetResultsInFullPath(absoluteProjectDirectory)
             .Where(path =>
                 _fileSystem.File.Exists(path)
                 && fileExtension.Equals(Path.GetExtension(path), StringComparison.OrdinalIgnoreCase));
-        paths.AddRange(paths2);
+        paths.AddRange(globMatches);
 
         // Duplicates from overlapping arguments are removed, then ordinal-free default ordering
         // sorts them, which gives the alphabetical run order the help text promises.

@@ -1,5 +1,5 @@
 using Belvara.Common;
-using K = Belvara.CliGenerator.Abstractions;
+using Abstractions = Belvara.CliGenerator.Abstractions;
 using System.CommandLine;
 using Belvara.Cli.Api.Rendering;
 using Belvara.Core.AppInfos;
@@ -11,7 +11,7 @@ namespace Belvara.Cli.Commands;
 /// The attribute says a project is required, but the project rows are still added only when a
 /// project is active.
 /// </summary>
-[global::Belvara.CliGenerator.Abstractions.Command("info", "Prints information about the app and the project", K.BelvaraProjectRequirement.Required, "ixmenia info -p ./my-project.krproj")]
+[global::Belvara.CliGenerator.Abstractions.Command("info", "Prints information about the app and the project", Abstractions.BelvaraProjectRequirement.Required, "ixmenia info -p ./my-project.krproj")]
 public class InfoCommand : global::Belvara.CliGenerator.Abstractions.ICommand
 {
 	readonly AppInfoService _appInfoService;

@@ -1,5 +1,5 @@
 using Belvara.Common;
-using K = Belvara.CliGenerator.Abstractions;
+using Abstractions = Belvara.CliGenerator.Abstractions;
 using System.CommandLine;
 using Belvara.Cli.Invoker;
 using Belvara.Cli.Reporter.JUnit;
@@ -7,7 +7,7 @@ using Belvara.Data.Models;
 
 namespace Belvara.Cli.Commands.Operations;
 
-[global::Belvara.CliGenerator.Abstractions.Command("operation invoke", "Invokes a single operation or a set of operations", K.BelvaraProjectRequirement.Required, "operation invoke -p ./my-directory/my-project.krproj 'gRPC/**'")]
+[global::Belvara.CliGenerator.Abstractions.Command("operation invoke", "Invokes a single operation or a set of operations", Abstractions.BelvaraProjectRequirement.Required, "operation invoke -p ./my-directory/my-project.krproj 'gRPC/**'")]
 public class InvokeOperationCommand : global::Belvara.CliGenerator.Abstractions.ICommand
 {
 	readonly CliOperationInvoker _cliInvoker;
@@ -17,7 +17,7 @@ public class InvokeOperationCommand : global::Belvara.CliGenerator.Abstractions.
 	/// Zero or more paths are accepted. The paths are passed on unresolved, and the path resolver
 	/// decides what they match.
 	/// </summary>
-	[global::Belvara.CliGenerator.Abstractions.Argument(K.ArgumentArity.ZeroOrMore, Description="Paths of the operations to be invoked, these could be directories, .krop files or globs (e.g. './my-service/**'). Some shells expand globs automatically, so you should enclose them in quotes. Operations are invoked in alphabetical order.")]
+	[global::Belvara.CliGenerator.Abstractions.Argument(Abstractions.ArgumentArity.ZeroOrMore, Description="Paths of the operations to be invoked, these could be directories, .krop files or globs (e.g. './my-service/**'). Some shells expand globs automatically, so you should enclose them in quotes. Operations are invoked in alphabetical order.")]
 	public IEnumerable<string> Operations { get; set; } = [];
 
 	[global::Belvara.CliGenerator.Abstractions.Option("disable-scripts", "Disable the scripts of all operations for this invocation")]

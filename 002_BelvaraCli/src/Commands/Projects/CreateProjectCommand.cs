@@ -1,11 +1,11 @@
 using Belvara.Common;
-using K = Belvara.CliGenerator.Abstractions;
+using Abstractions = Belvara.CliGenerator.Abstractions;
 using System.CommandLine;
 using Belvara.Core.Projects;
 
 namespace Belvara.Cli.Commands.Projects;
 
-[global::Belvara.CliGenerator.Abstractions.Command("project create", "Creates a new project", K.BelvaraProjectRequirement.None, "project create my-project")]
+[global::Belvara.CliGenerator.Abstractions.Command("project create", "Creates a new project", Abstractions.BelvaraProjectRequirement.None, "project create my-project")]
 public class CreateProjectCommand : global::Belvara.CliGenerator.Abstractions.ICommand
 {
 	readonly ProjectService _projectService;
@@ -15,7 +15,7 @@ public class CreateProjectCommand : global::Belvara.CliGenerator.Abstractions.IC
 	/// Exactly one path is required. The empty default is used only before the binder sets the
 	/// value.
 	/// </summary>
-	[global::Belvara.CliGenerator.Abstractions.Argument(K.ArgumentArity.ExactlyOne, Description="Path where the project should be created.")]
+	[global::Belvara.CliGenerator.Abstractions.Argument(Abstractions.ArgumentArity.ExactlyOne, Description="Path where the project should be created.")]
 	public string ProjectPath { get; set; } = string.Empty;
 
 	public CreateProjectCommand(ProjectService projectService, IConsole console)
