@@ -40,8 +40,8 @@ public class AuthUiService
     public async Task<Models.Auth.AuthConfig> UpdateAuth(Models.Auth.AuthConfig authConfig)
     {
         var model = _mapper.MapFromUiAuthConfig(authConfig);
-        var createdModel = await _service.SaveAuth(model);
-        return _mapper.MapToUiAuthConfig(createdModel);
+        var updatedModel = await _service.SaveAuth(model);
+        return _mapper.MapToUiAuthConfig(updatedModel);
     }
 
     public async Task RemoveAuth(Guid id)

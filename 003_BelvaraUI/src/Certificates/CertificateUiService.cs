@@ -48,8 +48,8 @@ public class CertificateUiService
     {
         var type = _service.GetCertificateOptionsType(certificate.Type);
         var model = _mapper.MapFromUiCertificate(certificate, type);
-        var createdModel = await _service.SaveCertificate(model);
-        return _mapper.MapToUiCertificate(createdModel);
+        var updatedModel = await _service.SaveCertificate(model);
+        return _mapper.MapToUiCertificate(updatedModel);
     }
 
     public async Task RemoveCertificate(Guid id)

@@ -72,8 +72,8 @@ public class EnvironmentUiService
     public async Task<Models.Environments.Environment> UpdateEnvironment(Models.Environments.Environment environment)
     {
         var model = _mapper.MapFromUiEnvironment(environment);
-        var createdModel = await _service.SaveEnvironment(model);
-        return _mapper.MapToUiEnvironment(createdModel);
+        var updatedModel = await _service.SaveEnvironment(model);
+        return _mapper.MapToUiEnvironment(updatedModel);
     }
 
     public Task RemoveEnvironment(Guid id)

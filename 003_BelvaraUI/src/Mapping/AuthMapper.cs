@@ -24,7 +24,7 @@ namespace Belvara.UI.Mapping
         /// </summary>
         public partial Data.Models.AuthConfig MapFromUiAuthConfig(CreateAuthConfigModel authConfig);
 
-        public partial OperationAuthState MapToUiOperationAuthState(IOperationAuthState authConfig);
+        public partial OperationAuthState MapToUiOperationAuthState(IOperationAuthState authState);
 
         /// <summary>
         /// Mapperly uses this to turn an auth state into raw JSON. A null state becomes a null JRaw

@@ -56,8 +56,8 @@ public class OperationUiService
   /// </summary>
   public Task UpdateOperation(OperationWithDetail uiOperation)
   {
-    var (operationType, detailType) = _operationDetailTypeProvider.GetOperationTypes(uiOperation.InvokerName);
-    var operationWithDetail = _mapper.MapFromUiOperationWithDetail(uiOperation, operationType, detailType);
+    var (detailType, requestType) = _operationDetailTypeProvider.GetOperationTypes(uiOperation.InvokerName);
+    var operationWithDetail = _mapper.MapFromUiOperationWithDetail(uiOperation, detailType, requestType);
     return _operationService.StoreOperation(operationWithDetail);
   }
 
@@ -133,16 +133,16 @@ public class OperationUiService
   /// </summary>
   public JRaw GetNewRequest(OperationWithDetail uiOperation)
   {
-    var (operationType, detailType) = _operationDetailTypeProvider.GetOperationTypes(uiOperation.InvokerName);
-    var operationWithDetail = _mapper.MapFromUiOperationWithDetail(uiOperation, operationType, detailType);
+    var (detailType, requestType) = _operationDetailTypeProvider.GetOperationTypes(uiOperation.InvokerName);
+    var operationWithDetail = _mapper.MapFromUiOperationWithDetail(uiOperation, detailType, requestType);
     var newRequest = _operationService.GetNewRequest(operationWithDetail);
     return _mapper.MapObjectToJRaw(newRequest);
   }
 
   public IEnumerable<OperationTemplate> GetTemplates(string invokerName)
   {
-    var operationTempaltes = _operationService.GetTemplates(invokerName);
-    return _mapper.MapToUiOperationTemplates(operationTempaltes);
+    var operationTemplates = _operationService.GetTemplates(invokerName);
+    return _mapper.MapToUiOperationTemplates(operationTemplates);
   }
 
   public Task ResetOperations(IEnumerable<string> paths)
