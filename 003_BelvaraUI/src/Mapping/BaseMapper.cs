@@ -53,7 +53,7 @@ namespace Belvara.UI.Mapping
         {
             // A JRaw keeps its JSON text as the string Value. A null JRaw or a non-string value
             // gives a default element.
-            if (((JValue)source)?.Value is string value)
+            if (source?.Value is string value)
                 return JsonUtil.Deserialize<JsonElement>(value);
             return default;
         }

@@ -41,7 +41,7 @@ namespace Belvara.UI.Mapping
             Data.Certificate nonGenericCertificate = MapNonGenericFromUiCertificate(certificate);
             // The UI holds the options as a JRaw whose Value is the JSON text. Null options lead
             // to a certificate with null options.
-            string optionsAsString = ((JValue)certificate.Options)?.Value as string;
+            string optionsAsString = certificate.Options?.Value as string;
             // The data layer needs the generic Certificate<T> for the options type. The caller
             // supplies that type, because the UI JSON does not carry it.
             return CreateGenericCertificate(nonGenericCertificate, optionsType, optionsAsString);
@@ -50,7 +50,7 @@ namespace Belvara.UI.Mapping
         public Data.Certificate MapFromUiCertificate(CreateCertificateModel certificate, Type optionsType)
         {
             Data.Certificate nonGenericCertificate = MapNonGenericFromUiCertificate(certificate);
-            string optionsAsString = ((JValue)certificate.Options)?.Value as string;
+            string optionsAsString = certificate.Options?.Value as string;
             return CreateGenericCertificate(nonGenericCertificate, optionsType, optionsAsString);
         }
 

@@ -54,13 +54,11 @@ namespace Belvara.UI.Mapping
             foreach (var (key, value) in directorySettingsEntry.Options)
             {
                 var type = _directorySettingsTypeProvider.GetDirectorySettingsType(key);
-                // The cast assumes each value is a JValue, such as a JRaw. Any other JToken
-                // throws.
-                var rawText = ((Newtonsoft.Json.Linq.JValue)value).Value as string;
+                var rawText = value.Value as string;
 
                 // A blank text or a literal "{}" counts as unset, and the key is dropped instead
                 // of being stored.
-                if (string.IsNullOrWhiteSpace(rawText) || EmptyJRaw.Equals((Newtonsoft.Json.Linq.JValue)value))
+                if (string.IsNullOrWhiteSpace(rawText) || EmptyJRaw.Equals(value))
                 {
                     // would otherwise be serialized to {}
                     entry.Options.Remove(key);

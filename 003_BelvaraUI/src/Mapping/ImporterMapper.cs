@@ -42,7 +42,7 @@ namespace Belvara.UI.Mapping
             Data.ImportStream nonGenericImportStream = MapNonGenericFromUiImportStream(importStream);
             // The options text is read from the JRaw value. Null options give Data.ImportStream<T>
             // with null options.
-            string optionsAsString = ((JValue)importStream.Options)?.Value as string;
+            string optionsAsString = importStream.Options?.Value as string;
             // The importer's options type decides the generic ImportStream<T>, and the caller
             // passes it in.
             return CreateGenericImportStream(nonGenericImportStream, optionsType, optionsAsString);
@@ -51,7 +51,7 @@ namespace Belvara.UI.Mapping
         public Data.ImportStream MapFromUiImportStream(CreateImportStreamModel importStream, Type optionsType)
         {
             Data.ImportStream nonGenericImportStream = MapNonGenericFromUiImportStream(importStream);
-            string optionsAsString = ((JValue)importStream.Options)?.Value as string;
+            string optionsAsString = importStream.Options?.Value as string;
             return CreateGenericImportStream(nonGenericImportStream, optionsType, optionsAsString);
         }
 

@@ -162,7 +162,7 @@ public sealed partial class OperationMapper : BaseMapper
 
         // Details arrive as a JValue holding a JSON string. If they are missing or not a string,
         // the target is returned with no details and no requests, even when requests are present.
-        if ((operation.Details as JValue)?.Value is not string jsonDetails)
+        if (operation.Details?.Value is not string jsonDetails)
         {
             return target;
         }
@@ -175,7 +175,7 @@ public sealed partial class OperationMapper : BaseMapper
         {
             // Requests whose value is not a string are skipped rather than failing. The rest are
             // added in their original order.
-            if ((rawRequest as JValue)?.Value is string jsonRequest)
+            if (rawRequest?.Value is string jsonRequest)
             {
                 target.AddRequest(JsonUtil.Deserialize(jsonRequest, requestType));
             }
@@ -215,7 +215,7 @@ public sealed partial class OperationMapper : BaseMapper
     /// <returns>The mapped operation script.</returns>
     public OperationScript MapToUiOperationScript(Data.Models.OperationScript operationScript) => new()
     {
-        Content = operationScript.Content == null ? null : operationScript.Content,
+        Content = operationScript.Content,
     };
 
     /// <summary>
@@ -258,6 +258,6 @@ public sealed partial class OperationMapper : BaseMapper
     /// </summary>
     private OperationScript MapToOperationScript(IOperationScript source) => new()
     {
-        Content = source.Content == null ? null : source.Content
+        Content = source.Content
     };
 }
