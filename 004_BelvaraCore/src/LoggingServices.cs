@@ -42,7 +42,7 @@ internal static class LoggingServices
                 // Writes are queued asynchronously; blockWhenFull makes callers wait instead of
                 // dropping events when the queue fills. shared allows several processes to write
                 // the same file.
-                var loggerProvider = new Serilog.LoggerConfiguration()
+                var logger = new Serilog.LoggerConfiguration()
                     .WriteTo.Async(x => x.File(
                         pathProvider.LogFile,
                         outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
@@ -54,7 +54,7 @@ internal static class LoggingServices
                         blockWhenFull: true)
                     .CreateLogger();
 
-                var logProvider = new Serilog.Extensions.Logging.SerilogLoggerProvider(loggerProvider, dispose: true);
+                var logProvider = new Serilog.Extensions.Logging.SerilogLoggerProvider(logger, dispose: true);
 
                 // Disposing on app exit flushes the async queue so the last entries reach the
                 // file.

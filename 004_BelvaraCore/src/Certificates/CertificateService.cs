@@ -89,9 +89,9 @@ public class CertificateService : ICertificateProvider
     {
         var project = _projectAccessor.ActiveProject;
         // Throws before anything changes when the id is missing.
-        var certificateEnvironment = project.Certificates.Single(ac => ac.Id == id);
+        var certificate = project.Certificates.Single(x => x.Id == id);
 
-        _ = project.Certificates.Remove(certificateEnvironment);
+        _ = project.Certificates.Remove(certificate);
 
         // The project is stored first, then references in directory settings are removed, then
         // listeners run.

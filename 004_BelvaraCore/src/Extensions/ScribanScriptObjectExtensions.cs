@@ -20,7 +20,7 @@ namespace Belvara.Core.Extensions
                 => f(ctx.GetServiceProvider().GetRequiredService<TService>()));
 
             // https://github.com/lunet-io/scriban/blob/3cfe401f73bf2fa98ae7984dd82efb03db8a657b/src/Scriban/Runtime/DynamicCustomFunction.cs#L104
-            obj.SetValue(name, DynamicCustomFunction.Create((Delegate)wrappedF), readOnly: true);
+            obj.SetValue(name, DynamicCustomFunction.Create(wrappedF), readOnly: true);
         }
 
         /// <summary>

@@ -118,11 +118,11 @@ public class OperationInvoker : IAsyncDisposable
     using var _ = await _operationUpdateLock.AcquireAsync(CancellationToken);
     // Stops at the first request the adapter reports as not sent, and on cancel, returning false
     // so the caller skips Complete.
-    foreach (var i in Operation.Requests)
+    foreach (var request in Operation.Requests)
     {
       if (CancellationToken.IsCancellationRequested) return false;
 
-      if (!await SendRequest(i)) return false;
+      if (!await SendRequest(request)) return false;
     }
     return true;
   }

@@ -289,9 +289,9 @@ public class OperationCollectionService : IFileWatcher
 
             for (var i = 0; i < collection.Operations.Count; ++i)
             {
-                var relativePath = collection.ToAbsPath(collection.Operations[i]);
+                var absolutePath = collection.ToAbsPath(collection.Operations[i]);
 
-                if (relativePath == oldPath)
+                if (absolutePath == oldPath)
                 {
                     collection.Operations[i] = collection.ToRelPath(newPath);
                     needsUpdate = true;
@@ -319,12 +319,12 @@ public class OperationCollectionService : IFileWatcher
 
             for (var i = 0; i < collection.Operations.Count; ++i)
             {
-                var op = collection.ToAbsPath(collection.Operations[i]);
+                var absolutePath = collection.ToAbsPath(collection.Operations[i]);
 
-                if (op == oldPath || op.StartsWith(Path.TrimEndingDirectorySeparator(oldPath) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                if (absolutePath == oldPath || absolutePath.StartsWith(Path.TrimEndingDirectorySeparator(oldPath) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
                 {
-                    op = op.Replace(oldPath, newPath, StringComparison.Ordinal);
-                    collection.Operations[i] = collection.ToRelPath(op);
+                    absolutePath = absolutePath.Replace(oldPath, newPath, StringComparison.Ordinal);
+                    collection.Operations[i] = collection.ToRelPath(absolutePath);
                     needsUpdate = true;
                 }
             }

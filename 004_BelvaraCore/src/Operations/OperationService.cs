@@ -385,14 +385,14 @@ public class OperationService : IFileWatcher, IOperationService
     private (string Path, string Name) GenerateUniqueOperationName(string operationPath)
     {
         var directory = Path.GetDirectoryName(operationPath);
-        var initialPath = Path.GetFileNameWithoutExtension(operationPath);
+        var initialName = Path.GetFileNameWithoutExtension(operationPath);
 
         var existingFiles = _fileService
             .GetAllFilesByExtension(directory, OperationFileExtension, SearchOption.TopDirectoryOnly)
             .Select(f => Path.GetFileNameWithoutExtension(f))
             .ToHashSet();
 
-        var operationName = UniqueNameGenerator.GenerateUniqueName(initialPath, existingFiles);
+        var operationName = UniqueNameGenerator.GenerateUniqueName(initialName, existingFiles);
         var filename = operationName + OperationFileExtension;
         var operationFilePath = Path.Join(directory, filename);
 

@@ -16,7 +16,7 @@ public class InProgressStatusMessage : IDisposable
 
     private string _inProgressLocalizedMessage;
     private IDisposable? _inProgressMessage;
-    private bool _successed;
+    private bool _succeeded;
     private bool _errored;
 
     private bool _disposed;
@@ -51,7 +51,7 @@ public class InProgressStatusMessage : IDisposable
 
     public void Update(string inProgressLocalizedMessage)
     {
-        if (_disposed || _successed || _errored)
+        if (_disposed || _succeeded || _errored)
         {
             return;
         }
@@ -75,24 +75,24 @@ public class InProgressStatusMessage : IDisposable
         if (_inProgressMessage == null)
         {
             // Delayed in progress message has not been shown yet
-            _successed = true;
+            _succeeded = true;
             return;
         }
 
         // A second call with an overwrite message shows another success message, which replaces
         // the previous one of this category.
-        if (_successed && localizedOverwriteMsg == null)
+        if (_succeeded && localizedOverwriteMsg == null)
         {
             return; // Prevent multiple success message if no overwrite message have been set
         }
 
         _statusMessageService.Success(_categoryId, localizedOverwriteMsg ?? _successLocalizedMessage);
-        _successed = true;
+        _succeeded = true;
     }
 
     public void Fail()
     {
-        if (_successed || _errored || _disposed)
+        if (_succeeded || _errored || _disposed)
         {
             return;
         }
@@ -123,7 +123,7 @@ public class InProgressStatusMessage : IDisposable
 
     private void Show()
     {
-        if (_successed || _disposed)
+        if (_succeeded || _disposed)
         {
             return;
         }

@@ -394,10 +394,10 @@ internal static class SuggestionBuilder
 
         var xmlDocs = XmlDocsStore.GetXmlDocSummary(method) ??
                       parentInfo?.BuildDocumentation(parentName, memberName);
-        var fnDocs = obsoleteAttribute?.Message;
+        var obsoleteMessage = obsoleteAttribute?.Message;
         // The obsolete message comes before the summary, separated by a blank line; nulls are
         // dropped, so an empty result becomes null below.
-        var allDocs = string.Join(Environment.NewLine + Environment.NewLine, new[] { fnDocs, xmlDocs }.Where(x => x != null));
+        var allDocs = string.Join(Environment.NewLine + Environment.NewLine, new[] { obsoleteMessage, xmlDocs }.Where(x => x != null));
 
         // TemplateContext and SourceSpan parameters are not typed by the user, so they are
         // excluded here and in the signature to keep argument indexes aligned.

@@ -11,7 +11,7 @@ namespace Belvara.Core.Scripting.ModuleResolver;
 /// </summary>
 public class ScriptModuleResolver
 {
-    private readonly IEnumerable<IScriptModuleResolver> _resolver;
+    private readonly IEnumerable<IScriptModuleResolver> _resolvers;
     private readonly StatusMessageService _statusMessageService;
 
     /// <summary>
@@ -21,10 +21,10 @@ public class ScriptModuleResolver
     private readonly HashSet<string> _resolvedImports = [];
     private readonly List<ScriptTypeDeclaration> _foundTypes = [];
 
-    public ScriptModuleResolver(IEnumerable<IScriptModuleResolver> resolver, StatusMessageService statusMessageService)
+    public ScriptModuleResolver(IEnumerable<IScriptModuleResolver> resolvers, StatusMessageService statusMessageService)
     {
         _statusMessageService = statusMessageService;
-        _resolver = resolver.OrderBy(x => x.Priority).ToList();
+        _resolvers = resolvers.OrderBy(x => x.Priority).ToList();
     }
 
     public async Task<IEnumerable<ScriptTypeDeclaration>> ResolveRecursiveFromCode(string code)
@@ -53,7 +53,7 @@ public class ScriptModuleResolver
 
     private async Task ResolveRecursive(string moduleName)
     {
-        foreach (IScriptModuleResolver resolver in _resolver)
+        foreach (IScriptModuleResolver resolver in _resolvers)
         {
             // Top-level imports have no source, so local resolution starts in the active project's
             // folder.
@@ -108,7 +108,7 @@ public class ScriptModuleResolver
         Uri source,
         string moduleName,
         string typesLocation,
-        bool useSourceAsName)
+        bool useModuleName)
     {
         string? absTypeLocation = resolver.ResolveAbsoluteTypesLocation(source, typesLocation);
         // A location already present is skipped, which also stops reference cycles between
@@ -118,7 +118,7 @@ public class ScriptModuleResolver
             return;
         }
 
-        ScriptTypeDeclaration? typeDeclaration = await resolver.ResolveTypes(source, moduleName, typesLocation, useSourceAsName);
+        ScriptTypeDeclaration? typeDeclaration = await resolver.ResolveTypes(source, moduleName, typesLocation, useModuleName);
         if (typeDeclaration == null)
         {
             return;

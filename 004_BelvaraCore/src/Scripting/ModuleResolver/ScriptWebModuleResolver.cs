@@ -203,10 +203,7 @@ public class ScriptWebModuleResolver : IScriptModuleResolver
 
     private Task StoreTypeDeclarations(Uri uri, string content)
     {
-        var type = CacheTypeTypeDeclarations;
-        var key = uri.ToString();
-        var bytes = Encoding.UTF8.GetBytes(content);
-        return _cache.Store(type, key, bytes);
+        return _cache.Store(CacheTypeTypeDeclarations, uri.ToString(), Encoding.UTF8.GetBytes(content));
     }
 
     private async Task<string?> GetCachedTypeDeclarations(Uri uri)

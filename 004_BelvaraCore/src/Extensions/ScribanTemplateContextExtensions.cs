@@ -7,7 +7,7 @@ namespace Belvara.Core.Extensions
     /// Stores values in TemplateContext.Tags under a prefixed key so they do not collide with other
     /// tags.
     /// </summary>
-    public static class ScribanTemplateContextExtensionos
+    public static class ScribanTemplateContextExtensions
     {
         const string KreyTagPrefix = "belvara-";
         const string ServiceProviderTagKey = "sp";
