@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Google.Protobuf;
 using Google.Protobuf.Reflection;
-using GrpcRichError;
+using Grpc.Core;
 using Belvara.Common.ServerTiming;
 using Belvara.Core.Api.Invoker;
 using Belvara.Core.Api.Scripting;
@@ -336,7 +336,7 @@ public abstract class AbstractGrpcInvoker : global::Grpc.Core.ClientBase, IInvok
         {
             // A status detail that does not parse is ignored, and the error then shows only the
             // plain status and trailers.
-            return ex.GetRichStatus();
+            return ex.GetRpcStatus();
         }
         catch (InvalidProtocolBufferException)
         {
