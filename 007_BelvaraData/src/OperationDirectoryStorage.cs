@@ -61,24 +61,24 @@ public class OperationDirectoryStorage
         // way is created, so a deep path also builds its parents.
         IEnumerable<string> directoryPathSegments = PathUtils.GetDirectoryPathSegmentNames(path, rootDir.Path);
 
-        OperationDirectory tmpDir = rootDir;
+        OperationDirectory currentDir = rootDir;
 
         foreach (string folderName in directoryPathSegments)
         {
-            OperationDirectory? nextDir = tmpDir.DirectoryByName(folderName);
+            OperationDirectory? nextDir = currentDir.DirectoryByName(folderName);
             if (nextDir == null)
             {
-                string childDirPath = Path.Join(tmpDir.Path, folderName);
+                string childDirPath = Path.Join(currentDir.Path, folderName);
                 // The relative path here is taken from the root directory, not the project, so it
                 // differs from the project-relative path when a sub-path is loaded.
                 nextDir = new(childDirPath, Path.GetRelativePath(rootDir.Path, childDirPath));
-                tmpDir.Add(nextDir);
+                currentDir.Add(nextDir);
             }
 
-            tmpDir = nextDir;
+            currentDir = nextDir;
         }
 
-        return tmpDir;
+        return currentDir;
     }
 
     public void DeleteOperationDirectory(string path)

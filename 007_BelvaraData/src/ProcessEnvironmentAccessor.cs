@@ -19,9 +19,8 @@ public class ProcessEnvironmentAccessor
         {
             // The values are built once and cached, so changes to the environment later on are not
             // picked up.
-            JsonElement values = this._values ??= JsonUtil.StringKeyValuesToElement(
+            return this._values ??= JsonUtil.StringKeyValuesToElement(
                 EnvironmentUtils.ListWithStrippedPrefix(VariablePrefix));
-            return values;
         }
     }
 }

@@ -159,9 +159,9 @@ public class ProjectImporter
         }
 
         // A folder that already has a different auth keeps it and its children keep theirs.
-        var allHierarchyHaveSameAuthor = directory.AuthId is null || directory.AuthId == firstAuthId;
+        var allHierarchyHaveSameAuth = directory.AuthId is null || directory.AuthId == firstAuthId;
 
-        if (!allHierarchyHaveSameAuthor)
+        if (!allHierarchyHaveSameAuth)
         {
             return;
         }

@@ -206,11 +206,10 @@ internal class OperationResolver(AuthConfigResolver authConfigResolver, IPathPro
   }
 
   /// <summary>
-  /// Despite the parameter name, these are query parameters; a null disabled flag counts as
-  /// enabled.
+  /// A null disabled flag counts as enabled.
   /// </summary>
-  private List<RestKeyValueEntry> ConvertQueryParams(List<QueryParam> pathParams)
-    => pathParams.ConvertAll(p => new RestKeyValueEntry
+  private List<RestKeyValueEntry> ConvertQueryParams(List<QueryParam> queryParams)
+    => queryParams.ConvertAll(p => new RestKeyValueEntry
     {
       Key = p.Name,
       Value = p.Value ?? string.Empty,

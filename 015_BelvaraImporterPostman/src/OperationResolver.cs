@@ -288,11 +288,11 @@ internal class OperationResolver
         var script = new StringBuilder();
         // Pre-request scripts are ordered first (true sorts before false when descending); other
         // events follow in their original order.
-        foreach (var prerequestScript in events.OrderByDescending(e => e.Listen == "prerequest")
+        foreach (var scriptSource in events.OrderByDescending(e => e.Listen == "prerequest")
                      .Select(e => e.Script?.Exec))
         {
             // Exec may be a line array or a single string; both are handled as a list of lines.
-            var lines = prerequestScript?.StringArray ?? [prerequestScript?.String ?? string.Empty];
+            var lines = scriptSource?.StringArray ?? [scriptSource?.String ?? string.Empty];
 
             foreach (var line in lines.Where(e => !string.IsNullOrEmpty(e)))
             {

@@ -67,8 +67,8 @@ internal static class ProtoFileDescriptorDependencyTreeBuilder
             {
                 // A dependency missing by exact name can be satisfied by a copy of a file whose
                 // path differs only in case or separators, renamed to the exact import string.
-                var (depPointer, newlyAdded) = FindDependencyNode(dependency, nodesByName);
-                if (depPointer is null)
+                var (dependencyNode, newlyAdded) = FindDependencyNode(dependency, nodesByName);
+                if (dependencyNode is null)
                 {
                     throw new ProtoDependencyNotFoundException(dependency, node.Proto.Name);
                 }
@@ -77,11 +77,11 @@ internal static class ProtoFileDescriptorDependencyTreeBuilder
                 {
                     // A new copy is queued so its own imports are resolved too, and is stored
                     // under the import name so other importers reuse the same node.
-                    queue.Enqueue(depPointer);
-                    nodesByName[dependency] = depPointer;
+                    queue.Enqueue(dependencyNode);
+                    nodesByName[dependency] = dependencyNode;
                 }
 
-                depPointer.Dependents.Add(node);
+                dependencyNode.Dependents.Add(node);
             }
         }
 

@@ -29,9 +29,9 @@ public class GrpcComputedDetailsLoader : IGrpcOperationLoadedHook
         // An operation without a stored import stream takes the first stream that holds its
         // method. A stream that is already set is never replaced.
         if (!operation.ImportStreamId.HasValue
-            && _protoRegistryAccessor.TryGetFirstImportStreamIdByMethodFqn(operation.Details.MethodFqn, out var streamImportId))
+            && _protoRegistryAccessor.TryGetFirstImportStreamIdByMethodFqn(operation.Details.MethodFqn, out var importStreamId))
         {
-            operation.ImportStreamId = streamImportId;
+            operation.ImportStreamId = importStreamId;
         }
 
         LoadComputedDetails(operation.Details.MethodFqn, operation.Details, operation.ImportStreamId);

@@ -49,7 +49,7 @@ internal sealed class GrpcScriptingResponseDescriptorAttribute : TypeDescriptorO
         var operation = (IOperationWithDetail<GrpcOperationDetail, GrpcRequest>)state;
 
         if (!sp.GetRequiredService<ProtoRegistryAccessor>().TryFindMethod(operation.Details.MethodFqn,
-                ((IOperation)operation).ImportStreamId, out var methodDescriptor))
+                operation.ImportStreamId, out var methodDescriptor))
         {
             return null;
         }

@@ -31,7 +31,7 @@ public interface IRequestContentStorage
 	/// </summary>
 	bool AdjustContentAfterMoveOrDuplication(
 		RestRequest request,
-		IFileNode oldOperationPath,
-		IFileNode newOperationPath
+		IFileNode oldOperation,
+		IFileNode newOperation
 	);
 }

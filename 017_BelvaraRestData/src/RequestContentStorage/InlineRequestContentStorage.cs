@@ -102,7 +102,7 @@ public abstract class InlineRequestContentStorage<T> : IRequestContentStorage
     {
         return requestContent switch
         {
-            T stringRequestContent => stringRequestContent,
+            T typedRequestContent => typedRequestContent,
             JsonElement jsonElement => JsonUtil.Deserialize<T>(jsonElement),
             _ => throw new InvalidOperationException(
                 $"Request content should be a JSON element or {typeof(T)}, but is {requestContent?.GetType()}")

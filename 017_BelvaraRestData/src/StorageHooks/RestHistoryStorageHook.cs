@@ -32,8 +32,8 @@ public class RestHistoryStorageHook(IFileService fileService, IPathProvider path
         }
 
         // Location is stored relative to the data directory and is joined back onto it here.
-        var relativePath = Path.Join(pathProvider.DataDir, restResponseMessage.Location);
-        fileService.DeleteFileIfExists(relativePath);
+        var absolutePath = Path.Join(pathProvider.DataDir, restResponseMessage.Location);
+        fileService.DeleteFileIfExists(absolutePath);
 
         return Task.CompletedTask;
     }

@@ -65,8 +65,8 @@ internal class GrpCurlParser
             // Header values split at the first ':' only, so "x-a:test:123" gives name "x-a" and
             // value "test:123".
             case "H" or "RPC-HEADER" when value != null:
-                var (valueName, valueValue) = value.SplitAtFirst(HeaderNameValueSeparator);
-                options.Headers.Add((valueName.Trim(), valueValue.Trim()));
+                var (headerName, headerValue) = value.SplitAtFirst(HeaderNameValueSeparator);
+                options.Headers.Add((headerName.Trim(), headerValue.Trim()));
                 break;
 
             case "USER-AGENT" when value != null:

@@ -113,7 +113,7 @@ public class GrpCurlTextImporter : ITextImporter<GrpcOperationDetail, GrpcReques
     private void ApplyMetadata(GrpCurlOptions options, IOperationWithDetail<GrpcOperationDetail, GrpcRequest> operation)
     {
         // Ensures Metadata exists so headers are appended after any entries the template set.
-        var metadata = operation.Details.Metadata ??= [];
+        operation.Details.Metadata ??= [];
 
         foreach (var (key, value) in options.Headers)
         {
