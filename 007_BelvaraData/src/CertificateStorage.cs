@@ -28,14 +28,14 @@ public class CertificateStorage(
         foreach (var certificate in certificates)
         {
             var adapter = _certificateStorageHooks.GetRequiredAdapter(certificate.Type);
-            var typedOption = adapter.OptionsType;
+            var optionsType = adapter.OptionsType;
 
-            var actualCertificateType = typeof(Certificate<>).MakeGenericType(typedOption);
+            var actualCertificateType = typeof(Certificate<>).MakeGenericType(optionsType);
             // Options that are not a JSON element, such as absent options, fall back to a default
             // instance of the adapter's options type.
             var options = certificate.RawOptions is System.Text.Json.JsonElement json
-                ? JsonUtil.Deserialize(json, typedOption)
-                : typedOption.NewInstance();
+                ? JsonUtil.Deserialize(json, optionsType)
+                : optionsType.NewInstance();
 
             // The constructor must accept the untyped certificate and the options object, in that
             // order.

@@ -32,7 +32,7 @@ internal class OperationResolver(AuthConfigResolver authConfigResolver, IPathPro
   {
     // The root has an empty name; requests and folders whose parent is the workspace id land
     // directly in it.
-    var item = new DirectoryImport(string.Empty);
+    var rootDirectory = new DirectoryImport(string.Empty);
     // Children are grouped by parent id once so the recursive walk does a dictionary lookup per
     // folder instead of rescanning every list.
     var foldersByParentId = folders
@@ -45,8 +45,8 @@ internal class OperationResolver(AuthConfigResolver authConfigResolver, IPathPro
       .GroupBy(f => f.ParentId)
       .ToDictionary(g => g.Key, g => g.ToList());
 
-    this.ResolveOperations(item, workspaceId, foldersByParentId, requestsByParentId, grpcRequestsByParentId);
-    return item;
+    this.ResolveOperations(rootDirectory, workspaceId, foldersByParentId, requestsByParentId, grpcRequestsByParentId);
+    return rootDirectory;
   }
 
   private void ResolveOperations(

@@ -83,11 +83,11 @@ internal class OperationResolver
         }
     }
 
-    private IOperationWithDetail? ResolveOperation(Item operation)
+    private IOperationWithDetail? ResolveOperation(Item item)
     {
         // A request given only as a URL string is wrapped in a request class so the rest of the
         // method handles one shape.
-        var requestClass = operation.Request.RequestClass ?? new RequestClass { Url = operation.Request.String };
+        var requestClass = item.Request.RequestClass ?? new RequestClass { Url = item.Request.String };
 
         // A missing method defaults to GET, which also becomes the type hint.
         requestClass.Method ??= "GET";
@@ -103,9 +103,9 @@ internal class OperationResolver
 
         return new OperationWithDetail<RestOperationDetail, RestRequest>
         {
-            Name = _pathProvider.ReplaceInvalidFileNameCharacters(operation.Name, '_'),
+            Name = _pathProvider.ReplaceInvalidFileNameCharacters(item.Name, '_'),
             Requests = [ConvertBody(requestClass.Body)],
-            Script = ResolveOperationScript(operation.Event),
+            Script = ResolveOperationScript(item.Event),
             AuthId = _authConfigResolver.Resolve(requestClass.Auth),
             Details = new RestOperationDetail
             {
@@ -115,9 +115,9 @@ internal class OperationResolver
                 QueryParams = queryParams,
                 Headers = ConvertHeaders(requestClass.Header?.HeaderArray),
                 DisableAutoRedirect =
-                    operation.Options?.FollowRedirects is false ? true : null,
+                    item.Options?.FollowRedirects is false ? true : null,
                 DisableServerCertificateValidation =
-                    operation.Options?.StrictSsl is false ? true : null,
+                    item.Options?.StrictSsl is false ? true : null,
             },
             InvokerName = "rest",
             OperationType = OperationType.Unary,

@@ -12,10 +12,10 @@ public class AdapterProvider<TKey, TAdapter> where TAdapter : IAdapter<TKey>
 {
 	private readonly Dictionary<TKey, TAdapter> _adapters;
 
-	public AdapterProvider(IEnumerable<TAdapter> adapter)
+	public AdapterProvider(IEnumerable<TAdapter> adapters)
 	{
 		// ToDictionary throws on two adapters sharing a key, so keys must be unique.
-		_adapters = adapter.ToDictionary(x => x.Key);
+		_adapters = adapters.ToDictionary(x => x.Key);
 	}
 
 	public IEnumerable<TKey> Keys => _adapters.Keys;

@@ -11,9 +11,9 @@ public class MultiAdapterProvider<TKey, TAdapter> where TAdapter : IAdapter<TKey
 {
 	private readonly Dictionary<TKey, List<TAdapter>> _adapters;
 
-	public MultiAdapterProvider(IEnumerable<TAdapter> adapter)
+	public MultiAdapterProvider(IEnumerable<TAdapter> adapters)
 	{
-		_adapters = adapter.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.ToList());
+		_adapters = adapters.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.ToList());
 	}
 
 	public IEnumerable<TKey> Keys => _adapters.Keys;
