@@ -106,16 +106,16 @@ public class AppInitializer
 
         foreach (var subdirectory in directory.GetDirectories())
         {
-            string tempPath = Path.Join(destDirName, subdirectory.Name);
-            MoveDirectory(subdirectory.FullName, tempPath);
+            string targetPath = Path.Join(destDirName, subdirectory.Name);
+            MoveDirectory(subdirectory.FullName, targetPath);
         }
 
         foreach (var file in directory.GetFiles())
         {
-            string tempPath = Path.Join(destDirName, file.Name);
+            string targetPath = Path.Join(destDirName, file.Name);
             // Overwrite is false, so a file name present in both folders throws and stops the
             // migration part way.
-            file.MoveTo(tempPath, false);
+            file.MoveTo(targetPath, false);
         }
 
         // Non-recursive delete; it succeeds only because all children were moved out above.

@@ -116,13 +116,13 @@ internal static class OpenApiSerializer
     /// </summary>
     private static IEnumerable<(string key, string value)> SerializePrimitive(OpenApiParameter param, IOpenApiPrimitive exampleValue)
     {
-        var prefix = param.Style switch
+        var serialized = param.Style switch
         {
             ParameterStyle.Matrix => $";{param.Name}={SerializeValue(exampleValue)}",
             ParameterStyle.Label => "." + SerializeValue(exampleValue),
             _ => SerializeValue(exampleValue)
         };
-        return [(param.Name, prefix)];
+        return [(param.Name, serialized)];
     }
 
     private static IEnumerable<(string key, string value)> SerializeDelimitedArray(string paramName, string delimiter, IEnumerable<IOpenApiAny> data, bool explode)

@@ -29,9 +29,7 @@ public class DataPathUiService
     {
         _fileService.EnsureDirectory(_pathProvider.DataDir);
 
-        var pathMapping = mainWindow.RegisterLocalDirectoryMapping(_pathProvider.DataDir);
-
         // This URL lets the web view load files from the data directory.
-        _dataPathBaseUrl = pathMapping;
+        _dataPathBaseUrl = mainWindow.RegisterLocalDirectoryMapping(_pathProvider.DataDir);
     }
 }
