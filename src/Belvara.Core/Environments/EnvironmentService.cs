@@ -243,17 +243,13 @@ namespace Belvara.Core.Environments
             // The fresh instance is added before the old one is removed, so the list never loses
             // the entry.
             project.Environments.Add(environment);
-
-            if (existingEnv is not null)
-            {
-                project.Environments.Remove(existingEnv);
-            }
+            project.Environments.Remove(existingEnv);
 
             SortEnvironments(project);
             _environmentEvents.OnEnvironmentsChanged(project.Environments, external: true);
 
             // The reloaded instance replaces the active one when it has the same id.
-            if (project.ActiveEnvironment?.Id == existingEnv?.Id)
+            if (project.ActiveEnvironment?.Id == existingEnv.Id)
             {
                 // if this is the active environment, change path pointer to new environment
                 project.ActiveEnvironment = environment;

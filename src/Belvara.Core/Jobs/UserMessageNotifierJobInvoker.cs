@@ -10,6 +10,8 @@ namespace Belvara.Core.Jobs;
 public sealed class UserMessageNotifierJobInvoker
     : BaseJobInvoker<UserMessageNotifierJob>, IActiveProjectSetHook
 {
+    private int _started;
+
     public UserMessageNotifierJobInvoker(
         IServiceProvider serviceProvider,
         ILogger<BackgroundJobInvoker> logger) : base(serviceProvider, logger)
@@ -18,8 +20,6 @@ public sealed class UserMessageNotifierJobInvoker
         JobStartDelay = TimeSpan.FromSeconds(1);
         JobInterval = TimeSpan.FromHours(1);
     }
-
-    private int _started;
 
     public Task ActiveProjectSet(IProject project)
     {

@@ -64,8 +64,8 @@ public class InProgressStatusMessage : IDisposable
 
     public void Success(string? localizedOverwriteMsg = null)
     {
-        // Success is only recorded while the delayed message is still pending, so a run that
-        // finishes before the delay shows neither in-progress nor success.
+        // While the delayed message is still pending, success is recorded but not shown, so a run
+        // that finishes before the delay shows neither in-progress nor success.
         if (_errored || _disposed)
         {
             // This instance has already failed or is already disposed

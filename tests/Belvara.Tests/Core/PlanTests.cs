@@ -60,19 +60,8 @@ public class PlanTests
     {
         using var host = new CoreTestHost(alwaysUseProPlan, services => services.AddBelvaraRestCore());
         await using var scope = await host.OpenNewProject();
-        var operations = scope.ServiceProvider.GetRequiredService<OperationService>();
-        var path = Path.Join(host.Root, "project", "call.krop");
-        await operations.CreateOperation("rest", "call", null, null);
-        var operation = await operations.LoadOperationWithDetails(path);
-        operation.Script = new OperationScript { Content = "belvara.variables.set('ran', true);" };
-        await operations.StoreOperation(operation);
 
-        await using (var invoker = scope.ServiceProvider.GetRequiredService<InvokerScopeFactory>().CreateOperationInvokerScope(path, disableScripts: false))
-        {
-            // The script runs on start, before any request is sent.
-            await invoker.Initialize();
-            await invoker.Start();
-        }
+        await RunOperationScript(host, scope, "belvara.variables.set('ran', true);");
 
         Assert.Equal(alwaysUseProPlan, host.Services.GetRequiredService<VariableState>().Contains("ran"));
     }
@@ -90,19 +79,23 @@ public class PlanTests
             File.WriteAllText(Path.Join(dir, name, "util.js"), $"export const x = '{name}';");
         }
 
-        var operations = scope.ServiceProvider.GetRequiredService<OperationService>();
-        var path = Path.Join(dir, "call.krop");
-        await operations.CreateOperation("rest", "call", null, null);
-        var operation = await operations.LoadOperationWithDetails(path);
-        operation.Script = new OperationScript { Content = "import { x as a } from './a/mod.js'; import { x as b } from './b/mod.js'; belvara.variables.set('ab', a + b);" };
-        await operations.StoreOperation(operation);
-
-        await using (var invoker = scope.ServiceProvider.GetRequiredService<InvokerScopeFactory>().CreateOperationInvokerScope(path, disableScripts: false))
-        {
-            await invoker.Initialize();
-            await invoker.Start();
-        }
+        await RunOperationScript(host, scope, "import { x as a } from './a/mod.js'; import { x as b } from './b/mod.js'; belvara.variables.set('ab', a + b);");
 
         Assert.Equal("ab", host.Services.GetRequiredService<VariableState>().Get("ab")?.GetString());
+    }
+
+    private static async Task RunOperationScript(CoreTestHost host, AsyncServiceScope scope, string script)
+    {
+        var operations = scope.ServiceProvider.GetRequiredService<OperationService>();
+        var path = Path.Join(host.Root, "project", "call.krop");
+        await operations.CreateOperation("rest", "call", null, null);
+        var operation = await operations.LoadOperationWithDetails(path);
+        operation.Script = new OperationScript { Content = script };
+        await operations.StoreOperation(operation);
+
+        await using var invoker = scope.ServiceProvider.GetRequiredService<InvokerScopeFactory>().CreateOperationInvokerScope(path, disableScripts: false);
+        // The script runs on start, before any request is sent.
+        await invoker.Initialize();
+        await invoker.Start();
     }
 }
