@@ -37,25 +37,25 @@ public class OperationDirectoryStorage
             // operation or collection file lies inside it.
             if (BelvaraIgnoreUtil.ShouldIgnore(absDirPath)) continue;
 
-            _ = this.GetOrAddDirectory(rootDir, absDirPath);
+            _ = this.GetOrAddDirectory(project, rootDir, absDirPath);
         }
 
         await foreach (Operation operation in _files
             .ReadAllJsonByExtension<Operation>(rootDir.Path, ".krop", SearchOption.AllDirectories))
         {
             operation.ProjectRelativePath = project.ToRelPath(operation.Path);
-            this.AddToDirectory(rootDir, operation);
+            this.AddToDirectory(project, rootDir, operation);
         }
 
         await foreach (OperationCollection collection in _operationCollectionStorage.LoadAll(rootDir.Path))
         {
-            this.AddToDirectory(rootDir, collection);
+            this.AddToDirectory(project, rootDir, collection);
         }
 
         return rootDir;
     }
 
-    private OperationDirectory GetOrAddDirectory(OperationDirectory rootDir, string path)
+    private OperationDirectory GetOrAddDirectory(IProject project, OperationDirectory rootDir, string path)
     {
         // Each segment of the path below the root is walked in turn, and any folder missing on the
         // way is created, so a deep path also builds its parents.
@@ -69,9 +69,7 @@ public class OperationDirectoryStorage
             if (nextDir == null)
             {
                 string childDirPath = Path.Join(currentDir.Path, folderName);
-                // The relative path here is taken from the root directory, not the project, so it
-                // differs from the project-relative path when a sub-path is loaded.
-                nextDir = new(childDirPath, Path.GetRelativePath(rootDir.Path, childDirPath));
+                nextDir = new(childDirPath, project.ToRelPath(childDirPath));
                 currentDir.Add(nextDir);
             }
 
@@ -122,19 +120,19 @@ public class OperationDirectoryStorage
         return new(path, project.ToRelPath(path));
     }
 
-    private void AddToDirectory(OperationDirectory rootDir, Operation operation)
+    private void AddToDirectory(IProject project, OperationDirectory rootDir, Operation operation)
     {
         string opDir = operation.GetDirectoryName();
 
-        OperationDirectory dirNode = this.GetOrAddDirectory(rootDir, opDir);
+        OperationDirectory dirNode = this.GetOrAddDirectory(project, rootDir, opDir);
         dirNode.Add(operation);
     }
 
-    private void AddToDirectory(OperationDirectory rootDir, OperationCollection operationCollection)
+    private void AddToDirectory(IProject project, OperationDirectory rootDir, OperationCollection operationCollection)
     {
         string opDir = operationCollection.GetDirectoryName();
 
-        OperationDirectory dirNode = this.GetOrAddDirectory(rootDir, opDir);
+        OperationDirectory dirNode = this.GetOrAddDirectory(project, rootDir, opDir);
         dirNode.Add(operationCollection);
     }
 }

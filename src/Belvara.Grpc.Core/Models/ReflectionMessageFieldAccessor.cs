@@ -7,10 +7,7 @@ public class ReflectionMessageFieldAccessor(FieldDescriptor descriptor) : IField
 {
     public FieldDescriptor Descriptor { get; } = descriptor;
 
-    /// <summary>
-    /// Resets the whole message rather than only this field, so every other field is cleared too.
-    /// </summary>
-    public void Clear(IMessage message) => ((ReflectionMessage)message).Reset();
+    public void Clear(IMessage message) => ((ReflectionMessage)message).SetFieldValue(Descriptor, null);
 
     public object GetValue(IMessage message) => ((ReflectionMessage)message).GetFieldValue(Descriptor);
 

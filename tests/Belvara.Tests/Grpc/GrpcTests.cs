@@ -27,7 +27,7 @@ namespace Belvara.Tests.Grpc;
 public sealed class GrpcTests : IAsyncLifetime
 {
     private const string Service = "belvara.test.TestService";
-    private const string Request = """{"name": "bob", "counts": {"a": 1}, "text": "t", "at": "2020-01-01T00:00:00Z"}""";
+    private const string Request = """{"name": "bob", "counts": {"a": 1}, "text": "t", "at": "2020-01-01T00:00:00Z", "delayMs": null}""";
 
     private readonly CoreTestHost _host = new(configure: s => s.AddBelvaraGrpcCore());
     private AsyncServiceScope _scope;
@@ -115,7 +115,7 @@ public sealed class GrpcTests : IAsyncLifetime
         Assert.IsType<GrpcResponseTrailers>(messages[^1]);
         if (method == "Unary")
         {
-            // The JSON request went through the map, the oneof and the well-known type and back.
+            // The JSON request went through the map, the oneof, the well-known type and a null field and back.
             Assert.Contains("\"a\": 1", responses[0]);
             Assert.Contains("\"2020-01-01T00:00:00Z\"", responses[0]);
             Assert.Contains("hello bob t", responses[0]);

@@ -41,6 +41,10 @@ public sealed class UiJobTests : IDisposable
         loaded["details"]!["endpoint"] = "http://127.0.0.1:1";
         _app.Call("OperationUiService.updateOperation", loaded);
         _app.Call("OperationUiService.createOperationDirectory", Path.Join(ProjectDir, "dir"));
+        _app.Call("OperationUiService.createOperationDirectory", Path.Join(ProjectDir, "dir", "sub"));
+        _app.Call("OperationUiService.duplicateOperationDirectories", new[] { new { sourcePath = Path.Join(ProjectDir, "dir"), targetPath = Path.Join(ProjectDir, "dir2") } });
+        var duplicated = _app.WaitForEvent(e => (string?)e["value"]?["data"]?["path"] == Path.Join(ProjectDir, "dir2") && (bool?)e["value"]!["external"] == false);
+        Assert.Equal(Path.Join("dir2", "sub"), (string?)duplicated["value"]!["data"]!["directories"]![0]!["projectRelativePath"]);
         _app.Call("OperationUiService.duplicateOperations", new[] { new { sourcePath = op, targetPath = Path.Join(ProjectDir, "copy.krop") } });
         _app.Call("OperationUiService.moveOperations", new[] { new { oldPath = Path.Join(ProjectDir, "copy.krop"), newPath = Path.Join(ProjectDir, "dir", "copy.krop") } });
         Assert.Equal("http://127.0.0.1:1", (string?)_app.Call("OperationUiService.loadOperationWithDetails", Path.Join(ProjectDir, "dir", "copy.krop"))!["details"]!["endpoint"]);
