@@ -115,7 +115,7 @@ public sealed class GrpcTests : IAsyncLifetime
         Assert.IsType<GrpcResponseTrailers>(messages[^1]);
         if (method == "Unary")
         {
-            // The JSON request went through the map, the oneof, the well-known type and a null field and back.
+            // The JSON request went through the map, the oneof, the well-known type and a null field, and back.
             Assert.Contains("\"a\": 1", responses[0]);
             Assert.Contains("\"2020-01-01T00:00:00Z\"", responses[0]);
             Assert.Contains("hello bob t", responses[0]);
